@@ -1,0 +1,14 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty component; it has no behaviour of its own.
+/// </summary>
+public class InGameTimeOver : MonoBehaviour
+{
+	void Start ()
+    {
+	}
+	void Update ()
+    {
+	}
+}

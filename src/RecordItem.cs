@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty component with no fields or behaviour of its own.
+/// </summary>
+public class RecordItem : MonoBehaviour
+{
+    public RecordItem()
+    {
+    }
+}
