@@ -46,7 +46,7 @@ public class InGameWitnessUI : GameNetBehaviour
     {
         // Joins as a friend when the followed player is in the friend list, otherwise as a single
         // game.
-        var type = LocalPlayerDatabase.IsInFriendList(GameRuntimeMP.GameLogin.followID) ? GameMessages.JoinType.GarnodorFriend : GameMessages.JoinType.SingleGame;
+        var type = LocalPlayerDatabase.IsInFriendList(GameRuntimeMP.GameLogin.followID) ? GameMessages.JoinType.JOIN_FRIEND : GameMessages.JoinType.JOIN_NORMAL;
 
         EnterMainGame.Inst.StartGame(
             GameRuntimeMP.GameLogin.name,

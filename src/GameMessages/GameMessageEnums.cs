@@ -51,6 +51,7 @@ namespace GameMessages
 		FOLLOW,
 		FANS,
 		FRIENDS,
+		INVALID = NONE,
 	}
 
 	/// <summary>
@@ -63,6 +64,9 @@ namespace GameMessages
 		SINGLE,
 		TEAM,
 		MATCH,
+		PLAY_SINGLE = SINGLE,
+		PLAY_GROUP = TEAM,
+		PLAY_MATCH = MATCH,
 	}
 
 	public enum GradeSummaryNoteType
@@ -87,6 +91,7 @@ namespace GameMessages
 		JOIN_WITNESS,
 		JOIN_NORMAL,
 		JOIN_FRIEND,
+		JOIN_PLAY = NONE,
 	}
 
 	public enum MailType

@@ -1,0 +1,28 @@
+// Stand-in for the engine's UnityEngine.Events: UnityEvent with runtime listeners.
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+
+    public abstract class UnityEventBase { }
+
+    [System.Serializable]
+    public class UnityEvent : UnityEventBase
+    {
+        readonly List<UnityAction> m_Calls = new List<UnityAction>();
+        public void AddListener(UnityAction call) { m_Calls.Add(call); }
+        public void RemoveListener(UnityAction call) { m_Calls.Remove(call); }
+        public void Invoke() { foreach (UnityAction a in m_Calls.ToArray()) a(); }
+    }
+
+    [System.Serializable]
+    public class UnityEvent<T0> : UnityEventBase
+    {
+        readonly List<UnityAction<T0>> m_Calls = new List<UnityAction<T0>>();
+        public void AddListener(UnityAction<T0> call) { m_Calls.Add(call); }
+        public void RemoveListener(UnityAction<T0> call) { m_Calls.Remove(call); }
+        public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in m_Calls.ToArray()) a(arg0); }
+    }
+}
