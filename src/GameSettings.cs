@@ -98,7 +98,7 @@ public class GameSettings : MonoBehaviour
     public bool HandStatus = false;
     public bool BulletScreenStatus = true;
     public bool VoiceChatStatus = true;
-    public SwiperInputType SwiperType = SwiperInputType.ScreenGesture;
+    public SwiperInputType SwiperType = SwiperInputType.Swiper;
     public bool FullScreen = false;
 
     public static GameSettings Inst;

@@ -24,7 +24,7 @@ public class InGameGuideRewardItem : MonoBehaviour
 
         // Coin and diamond use fixed sprites at a square size; other items use their table icon at
         // a non-square size.
-        if (dropItem.Type == DropItemType.Coin)
+        if (dropItem.Type == DropItemType.Gold)
         {
             m_Icon.GetComponent<RectTransform>().sizeDelta = new Vector2(65f, 65f);
             m_Icon.sprite = SpriteSource.Inst.FindSprite("coin");

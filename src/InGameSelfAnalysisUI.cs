@@ -87,8 +87,8 @@ public class InGameSelfAnalysisUI : MonoBehaviour
             if (previewInfo != null)
             {
                 var shareType = m_IsGradeUp
-                    ? SharePreviewInfo.ShareType.Grade
-                    : SharePreviewInfo.ShareType.InGame;
+                    ? SharePreviewInfo.ShareType.GradeUp
+                    : SharePreviewInfo.ShareType.Cups;
                 previewInfo.SetPreviewInfo(
                     LocalPlayerDatabase.LoginInfo.roleID,
                     LocalPlayerDatabase.PlayerInfo.publicInfo,

@@ -84,7 +84,7 @@ public class SettingUI : MonoBehaviour
     public void OnSwiperChange()
     {
         string s = m_SwiperToggleButton.m_IsOn ? Localization.TipsSwiperOn : Localization.TipsSwiperOff;
-        GameSettings.Inst.SwiperType = m_SwiperToggleButton.m_IsOn ? SwiperInputType.Swiper : SwiperInputType.RockerPad;
+        GameSettings.Inst.SwiperType = m_SwiperToggleButton.m_IsOn ? SwiperInputType.Swiper : SwiperInputType.Arrow;
         GameSettings.Inst.SavePlayerSettings();
         UILobby.Current.ShowTips(s);
     }

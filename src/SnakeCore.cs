@@ -44,10 +44,10 @@ public static class SnakeCore
 
         [DllImport("snake_core")]
         public static extern bool FindBestFitPosition(uint sceneID, float emptySize, int maxTryCount, bool outsideFirst,
-                Vector2[] optimalPos, Vector2[] outPos);
+                Vector2[] optimalPos, [Out] Vector2[] outPos);
 
         [DllImport("snake_core")]
-        public static extern bool GetSlitherInfo(uint sceneID, uint playerID, SlitherInfo[] outInfo);
+        public static extern bool GetSlitherInfo(uint sceneID, uint playerID, [Out] SlitherInfo[] outInfo);
 
         [DllImport("snake_core")]
         public static extern void GenerateBean(uint sceneID, Vector2[] pos, float valVisual, float valReal);

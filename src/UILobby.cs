@@ -443,7 +443,7 @@ public class UILobby : MonoBehaviour
         }
     }
     public void ShowMessageBoxYesNo(string msg, string yes, string no, string title,
-        Delegates.VoidCallback OnYes, Delegates.VoidCallback OnNo)
+        Delegates.VoidCallback OnYes, Delegates.VoidCallback OnNo = null)
     {
         if (m_MessageBox != null && !string.IsNullOrEmpty(msg))
         {
@@ -465,7 +465,7 @@ public class UILobby : MonoBehaviour
                 OnNo();
         }
     }
-    public void ShowMessageBoxOK(string msg, string ok, string title, Delegates.VoidCallback OnOK)
+    public void ShowMessageBoxOK(string msg, string ok, string title, Delegates.VoidCallback OnOK = null)
     {
         if (m_MessageBox != null && !string.IsNullOrEmpty(msg))
         {

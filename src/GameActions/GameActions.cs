@@ -243,7 +243,7 @@ namespace GameActions {
 		{
 			if (InGameScene.Inst != null)
 			{
-				InGameScene.Inst.OnGameEnd();
+				InGameScene.Inst.OnGameEnd.Invoke();
 			}
 
 			Finish();

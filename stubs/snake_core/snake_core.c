@@ -56,7 +56,7 @@ typedef struct { u32 bean, slither; int kill; } Devour;
 typedef struct Slither {
     u32 id, skin, rank, killer;
     int ai, level, alive, accel, wantAccel, cont, total, n, cap, die;
-    float score, minScore, width, length, speed, accT, thinkT, killT, deadT;
+    float score, minScore, width, length, er, speed, accT, thinkT, killT, deadT; // er: eating reach
     V2 dir, target, lo, hi, *pt; // pt[0] is the head
     struct Slither *dieBy;
 } Slither;
@@ -174,6 +174,8 @@ static void setSize(Scene *S, Slither *s)
 {
     s->width = ev(&S->cw, s->score, 1);
     s->length = ev(&S->cl, s->score, 4 + s->score);
+    s->er = S->p.devourBase + S->p.devourScale * powf(s->width, S->p.devourDegree != 0 ? S->p.devourDegree : 1);
+    if (s->er < s->width * 0.5f) s->er = s->width * 0.5f;
     int n = (int)(s->length / SEG) + 1;
     if (n < 2) n = 2;
     s->pt = grow(s->pt, &s->cap, n, sizeof(V2));
@@ -234,15 +236,18 @@ static Slither *bodyHit(Scene *S, V2 p, float r, Slither *except)
     }
     return 0;
 }
-static void think(Scene *S, Slither *s) // AI: beans, edge, bodies, and from level 4 on, cutting off heads
+static void think(Scene *S, Slither *s) // AI: beans, the edge, bodies, and from Level4 (3) on, cutting off heads
 {
     V2 h = s->pt[0], c = center(S);
-    float look = 6 + 3 * s->level, best = 1e30f;
+    float look = 6 + 3 * s->level, best = 1e30f, rt = s->speed / (ev(&S->crn, s->width, 180) * 0.0174533f);
+    V2 l = v2(-s->dir.y * rt, s->dir.x * rt);
     int chase = 0, found = 0;
     for (int i = 0; i < S->nb; i++) {
         Bean *b = &S->b[i];
-        float d2 = len2(sub(b->pos, h));
-        if (b->eater || d2 > look * look) continue;
+        V2 d = sub(b->pos, h);
+        float d2 = len2(d);
+        // Beans inside either turning circle can't be reached without circling forever.
+        if (b->eater || d2 > look * look || len2(sub(d, l)) < rt * rt || len2(v2(d.x + l.x, d.y + l.y)) < rt * rt) continue;
         float sc = d2 / (b->real + 0.01f);
         if (sc < best) { best = sc; s->target = norm(sub(b->pos, h), s->dir); found = 1; }
     }
@@ -262,7 +267,7 @@ static void think(Scene *S, Slither *s) // AI: beans, edge, bodies, and from lev
     if (len2(sub(h, c)) > (R(S) - 4) * (R(S) - 4)) s->target = norm(sub(c, h), s->dir);
     if (s->level >= 1) { // look ahead along the target and turn aside from bodies
         float ahead = 1.5f + s->level * 0.5f + s->width;
-        V2 t = s->target, l = v2(-t.y, t.x), cand[3] = { t, l, v2(-l.x, -l.y) };
+        V2 t = s->target, cand[3] = { t, v2(-t.y, t.x), v2(t.y, -t.x) };
         for (int i = 0; i < 3; i++) {
             V2 d = cand[i], p1 = v2(h.x + d.x * ahead * 0.5f, h.y + d.y * ahead * 0.5f), p2 = v2(h.x + d.x * ahead, h.y + d.y * ahead);
             if (!bodyHit(S, p1, s->width, s) && !bodyHit(S, p2, s->width, s)) { s->target = d; break; }
@@ -359,10 +364,7 @@ static void stepScene(Scene *S, float h)
         }
         for (int j = 0; j < S->ns; j++) {
             Slither *s = S->s[j];
-            if (!s->alive) continue;
-            float er = S->p.devourBase + S->p.devourScale * powf(s->width, S->p.devourDegree != 0 ? S->p.devourDegree : 1);
-            if (er < s->width * 0.5f) er = s->width * 0.5f;
-            if (len2(sub(b->pos, s->pt[0])) < er * er) { eat(S, i, s, 0); break; }
+            if (s->alive && len2(sub(b->pos, s->pt[0])) < s->er * s->er) { eat(S, i, s, 0); break; }
         }
     }
     for (int i = S->ns - 1; i >= 0; i--) {
@@ -411,13 +413,12 @@ API u32 CreateScene(const SceneParams *p)
     return S->id;
 }
 API void DeleteAllBeans(u32 sc) { Scene *S = scene(sc); if (S) S->nb = 0; }
-API void DeleteAllSlithers(u32 sc)
+static void clearSlithers(Scene *S)
 {
-    Scene *S = scene(sc);
-    if (!S) return;
     while (S->ns) freeSlither(S, S->ns - 1);
     for (int i = 0; i < S->nb; i++) S->b[i].eater = 0;
 }
+API void DeleteAllSlithers(u32 sc) { Scene *S = scene(sc); if (S) clearSlithers(S); }
 API void DeleteScene(u32 sc)
 {
     Scene *S = scene(sc);
@@ -425,7 +426,7 @@ API void DeleteScene(u32 sc)
     pthread_mutex_lock(&g_lock);
     for (int i = 0; i < MAXSCENE; i++) if (g_scenes[i] == S) g_scenes[i] = 0;
     pthread_mutex_unlock(&g_lock);
-    DeleteAllSlithers(sc);
+    clearSlithers(S);
     for (int i = 0; i < MAXVIEW; i++) free(S->v[i].dv);
     free(S->s); free(S->rk); free(S->b);
     free(S->cw.k); free(S->cl.k); free(S->cv.k); free(S->crn.k); free(S->crf.k);
@@ -667,8 +668,8 @@ API u32 QueryPlayerBeanDevouredData(u32 sc, u32 vid, int kill, uint8_t *buf, u32
     if (!v || max < 9) return 0;
     u32 n = 0, cap = (max - 9) / 8;
     for (int i = 0; i < v->ndv; i++) n += (v->dv[i].kill != 0) == (kill != 0);
-    if (!n) return 0;
     if (n > cap) n = cap;
+    if (!n) return 0;
     buf[0] = kill != 0;
     memcpy(buf + 1, &n, 4);
     memcpy(buf + 5 + 4 * n, &n, 4);
