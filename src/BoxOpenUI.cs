@@ -156,7 +156,7 @@ public class BoxOpenUI : MonoBehaviour
         m_LastCard.GetComponent<OpenBoxCardItem>().SetNameVisible(true);
     }
 
-    public static void OpenBoxByTypeID(BoxOpenUI boxOpenUI, int boxID, GameMessages.BoxType boxType, Delegates.VoidCallback onComplete)
+    public static void OpenBoxByTypeID(BoxOpenUI boxOpenUI, int boxID, GameMessages.BoxType boxType, Delegates.VoidCallback onComplete = null)
     {
         var request = new GameMessages.HttpRequestBoxOpenByTypeID();
         request.boxID = boxID;

@@ -56,7 +56,7 @@ public class InGameSelfAnalysisUI : MonoBehaviour
         // The share button starts hidden and is turned on only when at least one cup was earned.
         m_ShareButton.gameObject.SetActive(false);
         var go = GameRuntimeMP.GameOver;
-        m_Cups = new[]
+        m_Cups = new int[]
         {
             go.finalLengthCup,
             go.maxLengthCup,

@@ -8,12 +8,15 @@ namespace UnityEngine
         public bool blocksRaycasts = true;
     }
 
+    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+
     public sealed class Camera : Behaviour
     {
         public float orthographicSize = 5f;
         public bool orthographic = true;
         public float depth;
         public int cullingMask = -1;
+        public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
         public RenderTexture targetTexture;
         float m_Aspect;
 
@@ -23,7 +26,7 @@ namespace UnityEngine
         int PixelHeight { get { return targetTexture != null ? targetTexture.height : Screen.height; } }
         public void CopyFrom(Camera other)
         {
-            orthographicSize = other.orthographicSize; orthographic = other.orthographic; depth = other.depth; cullingMask = other.cullingMask;
+            orthographicSize = other.orthographicSize; orthographic = other.orthographic; depth = other.depth; cullingMask = other.cullingMask; clearFlags = other.clearFlags;
             targetTexture = other.targetTexture; m_Aspect = other.m_Aspect;
             transform.position = other.transform.position; transform.rotation = other.transform.rotation;
         }
@@ -92,9 +95,12 @@ namespace UnityEngine
         public AudioClip clip;
         public float volume = 1f;
         public bool loop;
+        public bool playOnAwake = true;
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = clip != null; }
         public void Stop() { isPlaying = false; }
+        public void Pause() { isPlaying = false; }
+        public void UnPause() { isPlaying = clip != null; }
     }
 }
 namespace UnityEngine.UI

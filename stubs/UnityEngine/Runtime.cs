@@ -139,6 +139,8 @@ namespace UnityEngine
         public static void SetResolution(int width, int height, bool fullscreen) { fullScreen = fullscreen; }
     }
 
+    public static class SleepTimeout { public const int NeverSleep = -1; }
+
     public static class SystemInfo
     {
         public static int systemMemorySize { get { return (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes >> 20); } }
