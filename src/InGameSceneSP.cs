@@ -43,7 +43,7 @@ public class InGameSceneSP : InGameScene
     public LocalServerSP.Params m_ServerParams;
 
     /// <summary>
-    /// The local player's id; snake_core numbers its AI from 1000001 on.
+    /// The local player's fixed id.
     /// </summary>
     private const uint LocalPlayerID = 1;
 

@@ -71,11 +71,7 @@ public class Localization
     public static string TipsCannotFollowOther = "已关注对方";
     public static string TipsBackToLobby = "非授权用户, 无法进行多人游戏, 返回首页";
     public static string TipsMailCollect = "收藏游戏到桌面, 获得额外每日宝石奖励!";
-    /// <summary>
-    /// {0} and {1} print back to back with nothing between them, so any spacing or unit has to come
-    /// from the arguments themselves.
-    /// </summary>
-    public static string TipsCantChangeNameYet = "头像和昵称{0}{1}小时后才能修改";
+    public static string TipsCantChangeNameYet = "头像和昵称{0}后才能修改";
     public static string TipsAudioPermissionNeed = "该功能需要您的麦克风权限, 请前往设置-权限管理-酷跑-允许使用麦克风权限";
 
     //MessageBox

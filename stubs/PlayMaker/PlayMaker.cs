@@ -37,7 +37,6 @@ namespace HutongGames.PlayMaker
         public Fsm Fsm { get; internal set; }
         public FsmState State { get; internal set; }
         public GameObject Owner { get { return Fsm.Owner.gameObject; } }
-        public bool Finished { get { return m_Finished; } }
         public virtual void Reset() { }
         public virtual void OnEnter() { }
         public virtual void OnUpdate() { }

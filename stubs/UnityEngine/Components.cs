@@ -88,13 +88,12 @@ namespace UnityEngine
             get { Vector2 s = m_Rect.size; return new Bounds((s * 0.5f - m_Pivot) / m_PixelsPerUnit, s / m_PixelsPerUnit); }
         }
     }
-    public class AudioClip : Object { }
-
     public sealed class AudioSource : Behaviour
     {
         public AudioClip clip;
         public float volume = 1f;
         public bool loop;
+        public bool mute;
         public bool playOnAwake = true;
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = clip != null; }

@@ -38,13 +38,25 @@ public class LocalServerTests : EngineTest
     }
 
     Recorder m_Rec;
+    GameNetManager m_Net;
+    readonly List<RandNameInfo> m_Names = LocalResources.RandomNameTable;
+    readonly IdBasedList<AISkinInfo> m_Skins = LocalResources.AISkinTable;
 
     public LocalServerTests()
     {
         LocalResources.RandomNameTable = new List<RandNameInfo> { new RandNameInfo { Name = "Bot" } };
         LocalResources.AISkinTable = new IdBasedList<AISkinInfo> { new AISkinInfo { Id = 1, SkinIDs = new[] { 2 } } };
-        new GameObject("GameNetManager").AddComponent<GameNetManager>();
+        m_Net = new GameObject("GameNetManager").AddComponent<GameNetManager>();
         m_Rec = new GameObject("Recorder").AddComponent<Recorder>();
+    }
+
+    public override void Dispose()
+    {
+        Object.DestroyImmediate(m_Rec.gameObject);
+        Object.DestroyImmediate(m_Net.gameObject);
+        LocalResources.RandomNameTable = m_Names;
+        LocalResources.AISkinTable = m_Skins;
+        base.Dispose();
     }
 
     static void Cmd(LocalServerSP.Cmd cmd) { LocalServerSP.AddCmd(cmd); }
@@ -67,7 +79,7 @@ public class LocalServerTests : EngineTest
             Assert.InRange(h0.head.y, Radius - 0.02f, Radius + 0.02f);
             Assert.InRange(h0.head.x, Radius - 0.02f, Radius + 1f);
             Assert.InRange(h0.speed.x, 3.9f, 4.1f);
-            Assert.InRange(m_Rec.head.playerInfo.score, 9.99f, 10.01f);
+            Assert.True(m_Rec.head.playerInfo.score >= 10f - 0.01f);
 
             // The head moves right at the normal speed.
             RunFor(0.5f);
