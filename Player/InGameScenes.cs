@@ -23,6 +23,13 @@ public static partial class Scenes
         if (i < 0) Engine.Scenes.Add(new(name, build)); else Engine.Scenes[i] = new(name, build);
     }
 
+    static Transform Node(Component parent, string name)
+    {
+        Transform t = new GameObject(name).transform;
+        t.SetParent(parent.transform, false);
+        return t;
+    }
+
     static T UI<T>(Component parent, string name) where T : Component
     {
         RectTransform rt = Child<RectTransform>(parent, name);
@@ -66,10 +73,10 @@ public static partial class Scenes
         sp.m_Camera = cam;
         sp.m_Background = Add<TiledBackground>("Background");
         sp.m_Background.m_Camera = cam;
-        sp.m_SlitherContainer = Child<Transform>(sp, "Slithers");
+        sp.m_SlitherContainer = Node(sp, "Slithers");
 
         // The slither prefabs, kept under an inactive holder.
-        Transform prefabs = Child<Transform>(sp, "Prefabs");
+        Transform prefabs = Node(sp, "Prefabs");
         prefabs.gameObject.SetActive(false);
         sp.m_PlayerPrefab = Slither(prefabs, "Player", true);
         sp.m_OtherPrefab = Slither(prefabs, "Other", false);
@@ -96,7 +103,7 @@ public static partial class Scenes
 
         SwipeController swipe = UI<SwipeController>(g.hud, "Swipe");
         ((RectTransform)swipe.transform).sizeDelta = g.hud.sizeDelta;
-        swipe.m_Container = Child<Transform>(swipe, "Container").gameObject;
+        swipe.m_Container = Node(swipe, "Container").gameObject;
         swipe.m_Arrow = UI<RectTransform>(swipe.m_Container.transform, "Arrow");
         swipe.m_Arrow.gameObject.AddComponent<Animator>();
         swipe.m_Swiper = UI<RectTransform>(swipe.m_Container.transform, "Swiper");
@@ -114,11 +121,11 @@ public static partial class Scenes
 
         InGameRankUI rank = UI<InGameRankUI>(g.hud, "Rank");
         rank.m_RankItemPrefab = RankItem(rank, "Item");
-        rank.m_MyRank = Child<Transform>(rank, "MyRank").gameObject;
+        rank.m_MyRank = Node(rank, "MyRank").gameObject;
 
         InGameMiniMap map = UI<InGameMiniMap>(g.hud, "MiniMap");
-        map.m_NoFriendLayout = Child<Transform>(map, "Others").gameObject;
-        map.m_FriendLayout = Child<Transform>(map, "Friends").gameObject;
+        map.m_NoFriendLayout = Node(map, "Others").gameObject;
+        map.m_FriendLayout = Node(map, "Friends").gameObject;
         map.m_MiniPlayer = UI<Image>(map, "Player").gameObject;
         map.m_MiniDeadPlayer = UI<Image>(map, "Dead").gameObject;
         map.m_MiniDeadPlayer.AddComponent<CanvasGroup>();
@@ -147,7 +154,7 @@ public static partial class Scenes
         respawn.m_Kill = Label(box, "Kill");
         respawn.m_KillerTips = Label(box, "KillerTips");
         respawn.m_ReSpawnButton = TextButton(box, "ReSpawn", "");
-        respawn.m_WitnessMode = Child<Transform>(box, "Witness").gameObject;
+        respawn.m_WitnessMode = Node(box, "Witness").gameObject;
         respawn.m_ReSpawnFormat = "复活({0:0})";
         return g;
     }
@@ -171,7 +178,7 @@ public static partial class Scenes
         Slither s = Child<Slither>(parent, name);
         SlitherNodeBody body = s.gameObject.AddComponent<SlitherNodeBody>();
         if (player) s.gameObject.AddComponent<PlayerController>();
-        body.m_Head = Child<Transform>(s, "Head");
+        body.m_Head = Node(s, "Head");
         Child<SpriteRenderer>(body.m_Head, "Sprite");
         body.m_BodyObject = Child<MeshFilter>(s, "Body").gameObject;
         body.m_BodyObject.AddComponent<MeshRenderer>();
@@ -195,7 +202,7 @@ public static partial class Scenes
         over.m_ScoreText.gameObject.AddComponent<UINumberEffect>();
         over.m_TotalKillCount = Label(over, "TotalKill");
         over.m_HistoryScoreText = Label(over, "HistoryScore");
-        over.m_Best = Child<Transform>(over, "Best").gameObject;
+        over.m_Best = Node(over, "Best").gameObject;
         TextButton(over, "Again", "再来一局").onClick.AddListener(over.OnAgainClicked);
         Button back = TextButton(over, "Back", "返回大厅");
         g.sp.OnGameEnd.AddListener(() => g.lobby.Popup(over.GetComponent<UIPopup>()));
@@ -223,9 +230,9 @@ public static partial class Scenes
 
         InGameOverGuideUI over = Popup<InGameOverGuideUI>(g.lobby, "InGameOverGuide");
         over.gameObject.SetActive(false);
-        over.m_Complete = Child<Transform>(over, "Complete").gameObject;
-        over.m_Reward = Child<Transform>(over, "Reward").gameObject;
-        over.m_GradeUp = Child<Transform>(over, "GradeUp").gameObject;
+        over.m_Complete = Node(over, "Complete").gameObject;
+        over.m_Reward = Node(over, "Reward").gameObject;
+        over.m_GradeUp = Node(over, "GradeUp").gameObject;
         over.m_GuideName = Label(over.m_Complete.transform, "GuideName");
         over.m_GuideRewardsContainer = UI<RectTransform>(over.m_Reward.transform, "Rewards");
         over.m_GuideRewardItemTemplate = UI<InGameGuideRewardItem>(over.m_GuideRewardsContainer, "Item");

@@ -13,7 +13,14 @@ public static class Player
 {
     const float FrameTime = 1f / 60f;
 
+    // Every exit destroys the objects, so what they run stops (LocalServerSP's thread in InGameSceneSP.OnDestroy).
     public static int Main(string[] args)
+    {
+        try { return Loop(); }
+        finally { Engine.Reset(); }
+    }
+
+    static int Loop()
     {
         Scenes.Register();
         Engine.BuildScene(0, LoadSceneMode.Single);
@@ -81,7 +88,7 @@ public static class Player
                     break;
                 }
             case "wait": return Time.realtimeSinceStartup + float.Parse(Arg(p, 1));
-            case "quit": Application.Quit(); if (!Application.IsQuitting) Environment.Exit(0); break;
+            case "quit": Application.Quit(); if (!Application.IsQuitting) { Engine.Reset(); Environment.Exit(0); } break;
             default: Console.WriteLine("error: unknown command " + p[0]); break;
         }
         return 0f;

@@ -4,7 +4,7 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 
-public static class Scenes
+public static partial class Scenes
 {
     /// <summary>The stand-in web server, from the GAME_SERVER setting (host:port on this machine).</summary>
     public static string Server { get { return "http://" + (Environment.GetEnvironmentVariable("GAME_SERVER") ?? "127.0.0.1:5080"); } }
@@ -50,6 +50,7 @@ public static class Scenes
     public static void Register()
     {
         Engine.Scenes.Clear();
+        RemoteIPRegionManager.s_queryCmd = Server + "/ipinfo?ip=";
         Engine.Scenes.Add(new("Intro", () =>
         {
             Add<IntroUI>("IntroUI");
@@ -117,5 +118,6 @@ public static class Scenes
         }));
         Engine.Scenes.Add(new("Guide1", () => { }));
         Engine.Scenes.Add(new("Guide2", () => { }));
+        AddInGameScenes();
     }
 }

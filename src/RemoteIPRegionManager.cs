@@ -7,7 +7,7 @@ using System.Collections.Generic;
 /// concurrent requests for the same IP into one download.
 /// </summary>
 public class RemoteIPRegionManager : MonoBehaviour {
-	private const string s_queryCmd = "http://ip.taobao.com/service/getIpInfo.php?ip=";
+	public static string s_queryCmd = "http://ip.taobao.com/service/getIpInfo.php?ip=";
 	private const int s_MaxTryCount = 3;
 	
 	private Dictionary<string, string> m_Cache = new Dictionary<string, string>();

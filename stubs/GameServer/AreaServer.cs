@@ -14,6 +14,10 @@ namespace GameServer
     public class AreaServer
     {
         public static AreaServer Inst;
+        static AreaServer s_Default;
+
+        /// <summary>The running one, else the one on the GAME_AREA_PORT setting, started once a process.</summary>
+        public static AreaServer Running { get { return Inst ?? s_Default ?? (s_Default = new AreaServer().Start()); } }
 
         /// <summary>A place booked by StartGame; the client logs in with its key.</summary>
         public class Ticket
@@ -130,6 +134,8 @@ namespace GameServer
         {
             if (Inst == this)
                 Inst = null;
+            if (s_Default == this)
+                s_Default = null;
             m_Stop = true;
             m_Listener.Stop();
             m_Udp.Close();
@@ -170,7 +176,7 @@ namespace GameServer
 
         Room NewRoom(int playMode, bool priv)
         {
-            Room room = new Room(++m_NextRoom, playMode, priv, RoomSeconds);
+            Room room = new Room(this, ++m_NextRoom, playMode, priv, RoomSeconds);
             m_Rooms.Add(room);
             return room;
         }
@@ -341,7 +347,6 @@ namespace GameServer
 
         void Handle(Conn c, object msg, IPEndPoint udp)
         {
-            if (!(msg is CmdTurn) && !(msg is CmdLoginUdp)) Console.WriteLine("DBG in " + msg.GetType().Name + " " + (c != null && c.Member != null));
             Ticket t;
             if (msg is CmdLogin)
             {

@@ -39,12 +39,14 @@ namespace GameServer
         readonly System.Random m_Random = new System.Random();
         readonly byte[] m_Buffer = new byte[1024 * 1024];
         readonly int m_TimeTotal;
+        readonly AreaServer m_Server;
         uint m_Scene;
         float m_Start = -1, m_Time, m_PosTime, m_SecTime, m_BeanTime;
         int m_InfoSent;
 
-        public Room(int id, int playMode, bool priv, int seconds)
+        public Room(AreaServer server, int id, int playMode, bool priv, int seconds)
         {
+            m_Server = server;
             ID = id;
             PlayMode = playMode;
             Private = priv;
@@ -136,6 +138,7 @@ namespace GameServer
             m.Name.name = login.name;
             m.Name.skinID = login.skinID;
             m.Name.publicInfo = login.publicInfo;
+            UseVoice(m, login.useVoiceChat); // RoomExtras.cs
             conn.Member = m;
             conn.Room = this;
             Send(m, SceneInitialize());
@@ -166,7 +169,7 @@ namespace GameServer
             else if (msg is CmdPing)
             {
                 RpcPong pong = new RpcPong();
-                pong.i = ((CmdPing)msg).i; Console.WriteLine("DBG ping " + pong.i);
+                pong.i = ((CmdPing)msg).i;
                 Send(m, pong);
             }
             else if (msg is CmdReSpawn)
@@ -637,7 +640,7 @@ namespace GameServer
                     result.kills = self.kills;
                     result.beans = sm.Beans;
                     result.gameOver = over;
-                    AreaServer.Inst.AddResult(m.RoleID, result);
+                    m_Server.AddResult(m.RoleID, result);
                 }
             }
             Close();

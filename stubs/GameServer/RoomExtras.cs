@@ -49,10 +49,7 @@ namespace GameServer
             }
             else if (msg is CmdUseVoiceChat)
             {
-                if (((CmdUseVoiceChat)msg).use)
-                    m_VoiceOff.Remove(m.RoleID);
-                else
-                    m_VoiceOff.Add(m.RoleID);
+                UseVoice(m, ((CmdUseVoiceChat)msg).use);
             }
             else if (msg is CmdSendCustomWords)
             {
@@ -65,6 +62,15 @@ namespace GameServer
                     if (o.RoleID == target || (o.Witness && o.Follow == target))
                         Send(o, words);
             }
+        }
+
+        // From the login and the in-game setting.
+        void UseVoice(Member m, bool use)
+        {
+            if (use)
+                m_VoiceOff.Remove(m.RoleID);
+            else
+                m_VoiceOff.Add(m.RoleID);
         }
 
         void SetSpeaker(uint id)

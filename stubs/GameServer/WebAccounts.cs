@@ -102,7 +102,7 @@ namespace GameServer
         {
             Account a = FindAccount(o => o.player.accountName == r.accountName);
             if (a == null) return Error<PlatformResponseLogin>(102, "no account " + r.accountName);
-            if (a.loginKey != r.loginKey) return Error<PlatformResponseLogin>(2, "old login key");
+            if (a.loginKey != r.loginKey) return Error<PlatformResponseLogin>(101, "old login key"); // the key stands for the password
             return LoginOf(a);
         }
 

@@ -11,7 +11,7 @@ namespace GameServer
         public const int RoundsPerDay = 20;
 
         // The area server runs in the web server's program; a test may have started its own.
-        readonly AreaServer m_Area = AreaServer.Inst ?? new AreaServer().Start();
+        readonly AreaServer m_Area = AreaServer.Running;
         readonly Dictionary<uint, List<AreaServer.Result>> m_Games = new Dictionary<uint, List<AreaServer.Result>>();
         readonly Dictionary<uint, List<int>> m_GameDays = new Dictionary<uint, List<int>>();
         readonly Dictionary<uint, List<InviterInfo>> m_Invites = new Dictionary<uint, List<InviterInfo>>(); // by invitee

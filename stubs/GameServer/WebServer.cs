@@ -104,6 +104,8 @@ namespace GameServer
             else if (path.StartsWith("/AssetBundles/") && m_Bundles.TryGetValue(path.Substring(14), out body)) { }
             else if (path.StartsWith("/msg/") && ushort.TryParse(path.Substring(5), out id))
                 body = Encoding.UTF8.GetBytes(Answer(id, ctx, out note));
+            else if (path == "/ipinfo")
+                body = Encoding.UTF8.GetBytes(IpInfo(ctx.Request.QueryString["ip"]));
             else if (path.EndsWith(".xml") && path.IndexOf('/', 1) < 0)
                 body = Encoding.UTF8.GetBytes("<versionInfo><version>" + Version + "</version><bundleVersionCode>" + BundleVersionCode +
                     "</bundleVersionCode><updateURL></updateURL><assetBundlesURL>" + root + "/AssetBundles/bundles</assetBundlesURL></versionInfo>");
@@ -113,6 +115,17 @@ namespace GameServer
             ctx.Response.ContentLength64 = body.Length;
             ctx.Response.OutputStream.Write(body, 0, body.Length);
             ctx.Response.Close();
+        }
+
+        // The IP region service: addresses of this machine and the local network are in the region that the
+        // GAME_REGION setting names (country id, region id of the RegionMap table); other addresses are unknown.
+        static string IpInfo(string ip)
+        {
+            IPAddress a;
+            string[] region = (Environment.GetEnvironmentVariable("GAME_REGION") ?? "CN,110000").Split(',');
+            bool local = IPAddress.TryParse(ip ?? "", out a) && (IPAddress.IsLoopback(a) || a.ToString().StartsWith("10.") || a.ToString().StartsWith("192.168."));
+            if (!local) return JsonUtility.ToJson(new RegionInfoResponse { code = 1 });
+            return JsonUtility.ToJson(new RegionInfoResponse { code = 0, data = new RegionInfo { country_id = region[0], region_id = region[1] } });
         }
 
         // The route table: every HTTP request id with its URL; the root's URL is the default.

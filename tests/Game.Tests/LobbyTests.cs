@@ -13,14 +13,13 @@ using Xunit;
 /// </summary>
 public class LobbyTests : EngineTest
 {
+    AreaServer m_Area;
     WebServer m_Web;
 
     public LobbyTests()
     {
-        TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-        l.Start();
-        int port = ((IPEndPoint)l.LocalEndpoint).Port;
-        l.Stop();
+        int port = FreePorts();
+        m_Area = new AreaServer(port + 1).Start();
         m_Web = WebServer.Start(port);
         GameMessageRoute.Inst = null; // the route table of an earlier test's server
         new GameObject("GameHttpManager").AddComponent<GameHttpManager>().URL = "http://127.0.0.1:" + port + "/route";
@@ -32,7 +31,23 @@ public class LobbyTests : EngineTest
     public override void Dispose()
     {
         m_Web.Stop();
+        m_Area.Stop();
         base.Dispose();
+    }
+
+    // A web port with the two ports above it free too (area TCP and UDP).
+    static int FreePorts()
+    {
+        for (int port = 20000 + new System.Random().Next(20000); ; port += 3)
+        {
+            try
+            {
+                foreach (int p in new[] { port, port + 1 }) { TcpListener l = new TcpListener(IPAddress.Loopback, p); l.Start(); l.Stop(); }
+                new UdpClient(new IPEndPoint(IPAddress.Loopback, port + 2)).Close();
+                return port;
+            }
+            catch (SocketException) { }
+        }
     }
 
     // Runs frames until the HTTP call made with this success callback has succeeded.

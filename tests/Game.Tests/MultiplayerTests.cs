@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
+using LightNet;
 using GameMessages;
 using GameServer;
 using UnityEngine;
@@ -25,6 +27,7 @@ public class MultiplayerTests : EngineTest
         public RpcRankSync rank { get; private set; }
         public RpcMiniMapSync map { get; private set; }
         public RpcPong pong { get; private set; }
+        public RpcWitnessMy witnesses { get; private set; }
         public readonly List<RpcKiller> killers = new List<RpcKiller>();
         public readonly List<RpcReSpawn> respawns = new List<RpcReSpawn>();
         public override void OnConnected() { GameNetManager.Inst.Send(login); InvokeRepeating("SendLoginUdp", 0, 0.5f); }
@@ -35,6 +38,7 @@ public class MultiplayerTests : EngineTest
         public override void OnRankSync(RpcRankSync msg) { rank = msg; }
         public override void OnMiniMapSync(RpcMiniMapSync msg) { map = msg; }
         public override void OnPong(RpcPong msg) { pong = msg; }
+        public override void OnWitnessMy(RpcWitnessMy msg) { witnesses = msg; }
         public override void OnRpcKiller(RpcKiller msg) { killers.Add(msg); }
         public override void OnReSpawn(RpcReSpawn msg) { respawns.Add(msg); }
         public override void OnDisconnected() { disconnected = true; }
@@ -48,15 +52,25 @@ public class MultiplayerTests : EngineTest
     public MultiplayerTests()
     {
         int port = FreePorts();
-        AreaServer.RoomSeconds = 20;
+        AreaServer.RoomSeconds = 15;
         m_Area = new AreaServer(port + 1).Start();
         m_Web = WebServer.Start(port);
+        GameMessageRoute.Inst = null; // the route table of an earlier test's web server
         new GameObject("GameHttpManager").AddComponent<GameHttpManager>().URL = "http://127.0.0.1:" + port + "/route";
         new GameObject("GameNetManager").AddComponent<GameNetManager>();
         m_Client = new GameObject("Client").AddComponent<Client>();
-        // The tables GameSettings loads in the lobby.
-        CSVReader.LoadCSVTable(Resources.Load<TextAsset>("Tables/Skin").text, out LocalResources.SkinTable, 1);
-        CSVReader.LoadCSVTable(Resources.Load<TextAsset>("Tables/Error").text, out LocalResources.ErrorTable, 0);
+        // GameSettings with its tables, as the Loading scene has it.
+        GameObject go = new GameObject("GameSettings");
+        go.SetActive(false);
+        GameSettings s = go.AddComponent<GameSettings>();
+        s.m_SkinTexSize = s.m_GlowTexSize = 2048;
+        s.m_SkinTable = Table("Skin"); s.m_RandomNameTable = Table("RandomName"); s.m_ErrorTable = Table("Error");
+        s.m_GradeTable = Table("Grade"); s.m_GradeMappingTable = Table("GradeMapping"); s.m_LocalizationTable = Table("Localization");
+        s.m_RegionMap = Table("RegionMap"); s.m_BulletScreenTable = Table("BulletScreen"); s.m_SensitiveWords = Table("SensitiveWords");
+        s.m_GuideTable = Table("Guide"); s.m_BoxTable = Table("Box"); s.m_DropItemTable = Table("DropItem"); s.m_MedalTable = Table("Medal");
+        s.m_LotteryTable = Table("Lottery"); s.m_StoreTable = Table("Store"); s.m_AISkinTable = Table("AISkin"); s.m_ShareTipsTable = Table("ShareTips");
+        go.SetActive(true);
+        s.ReLoadLocalResources();
         PlayerController.OnPlayerDead = null;
         PlayerController.OnPlayerRespawn = null;
     }
@@ -67,6 +81,8 @@ public class MultiplayerTests : EngineTest
         m_Area.Stop();
         base.Dispose();
     }
+
+    static DynamicTextAsset Table(string name) { return new DynamicTextAsset { name = name }; }
 
     // A web port with the two ports above it free too (area TCP and UDP).
     static int FreePorts()
@@ -180,7 +196,7 @@ public class MultiplayerTests : EngineTest
         // The server makes the player once the scene is loaded, names it, and syncs its view.
         RunUntil(() => InGameSceneMP.Inst.PlayerID == me && PlayerController.Inst != null);
         Assert.Equal("Tester", InGameSceneMP.Inst.PlayerNameInfo.name);
-        Assert.True(InGameSceneMP.Inst.TimeLeft > 10 && InGameSceneMP.Inst.TimeLeft <= 20);
+        Assert.True(InGameSceneMP.Inst.TimeLeft > 5 && InGameSceneMP.Inst.TimeLeft <= 15);
         Assert.Equal(Vector2.one * m_Client.init.sceneRadius, InGameSceneMP.Inst.Center);
         RunUntil(() => m_Client.Mine != null && m_Client.rank != null && m_Client.map != null && InGameSceneMP.Inst.Slithers.Count > 1);
         Assert.Contains(m_Client.map.slithers, s => s.id == me);
@@ -222,5 +238,111 @@ public class MultiplayerTests : EngineTest
         Assert.Equal(gold + GameRuntimeMP.GameRewards.rewardCoins, m_Web.Handlers.Players[me].gold);
         Assert.NotNull(GameRuntimeMP.AnalysisHub.finalLength);
         RunUntil(() => m_Client.disconnected);
+    }
+
+    [Fact]
+    public void TeamRoomRanksTeamsAndEndsWithTheTeamSummary()
+    {
+        AreaServer.RoomSeconds = 8;
+        Enter(GamePlayMode.TEAM);
+        uint me = LocalPlayerDatabase.LoginInfo.roleID;
+        RunUntil(() => InGameSceneMP.Inst.PlayerID == me && m_Client.map != null && m_Client.map.slithersRed.Length + m_Client.map.slithersGreen.Length + m_Client.map.slithersYellow.Length > 0);
+        int team = InGameSceneMP.Inst.PlayerNameInfo.teamOrderID;
+        Assert.InRange(team, 1, 3);
+        Assert.Contains(m_Client.rank.topRanks, r => r.id == team && r.slitherNum == 1);
+        Assert.NotEqual("", InGameSceneMP.Inst.GetTeamInfo(team).name);
+        Assert.NotEmpty(m_Client.map.slithersNpc);
+        RunUntil(() => InGameSceneMP.Inst.IsGameOver, 15);
+        Assert.Equal(1, GameRuntimeMP.TeamGameOverSummary.rank);
+        Assert.Equal(me, GameRuntimeMP.TeamGameOverSummary.infos.Single().id);
+        Assert.Equal(team, GameRuntimeMP.TeamGameOverRanks.ranks[0].nameInfo.teamOrderID);
+        Assert.True(GameRuntimeMP.TeamGameRewards.rewardCoins > 0);
+    }
+
+    [Fact]
+    public void MatchRoomEndsWithTheMatchSummary()
+    {
+        AreaServer.RoomSeconds = 8;
+        Enter(GamePlayMode.MATCH);
+        uint me = LocalPlayerDatabase.LoginInfo.roleID;
+        RunUntil(() => InGameSceneMP.Inst.IsGameOver, 15);
+        MatchSummaryRankInfo self = GameRuntimeMP.MatchGameOverSummary.self;
+        Assert.Equal(me, self.nameInfo.id);
+        Assert.True(self.rank >= 1 && self.length > 0);
+        Assert.Contains(GameRuntimeMP.MatchGameOverSummary.ranks, r => r.rank == 1);
+        Assert.NotNull(GameRuntimeMP.GameRewards);
+    }
+
+    /// <summary>A second player's client: HTTP by hand, and the area server over TCP only.</summary>
+    class Other
+    {
+        static readonly HttpClient s_Http = new HttpClient();
+        readonly int m_WebPort;
+        public HttpResponseLogin login;
+        public LightTcpClient tcp;
+        public readonly List<object> got = new List<object>();
+
+        public Other(int webPort, string device)
+        {
+            m_WebPort = webPort;
+            login = Post<HttpResponseLogin>(typeof(HttpRequestLogin), "openID", device, "pfID", "0", "sign", "");
+        }
+
+        public T Post<T>(Type request, params string[] fields) where T : HttpResponseBase
+        {
+            Dictionary<string, string> form = new Dictionary<string, string>();
+            if (login != null) { form["roleID"] = login.roleID.ToString(); form["authKey"] = login.authKey; }
+            for (int i = 0; i < fields.Length; i += 2) form[fields[i]] = fields[i + 1];
+            string url = "http://127.0.0.1:" + m_WebPort + "/msg/" + LightMessageRegister.MessageType2ID[request];
+            T r = JsonUtility.FromJson<T>(s_Http.PostAsync(url, new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result);
+            Assert.Equal(0, r.errorCode);
+            return r;
+        }
+
+        public void Enter(uint followID, JoinType join)
+        {
+            HttpResponseStartGame start = Post<HttpResponseStartGame>(typeof(HttpRequestStartGame), "followID", followID.ToString(), "join", ((int)join).ToString(), "playMode", "0");
+            tcp = new LightTcpClient();
+            tcp.Initialize(8192, 128 * 1024);
+            tcp.OnDecodePacket = (p, list) => { object m = LightMessageDecoder.UnPackMessage(p); lock (list) if (m != null) list.Add(m); return m != null; };
+            tcp.OnReceiveMessage = m => got.Add(m);
+            tcp.Connect(IPAddress.Loopback, start.areaIP.port);
+            RunUntil(() => { tcp.Run(); return tcp.IsConnected; });
+            tcp.Send(LightMessageEncoder.PackMessage(new CmdLogin { gameAuthKey = start.gameAuthKey, name = "Other" + login.roleID, roleID = login.roleID, followID = followID, join = (int)join, room = start.areaIP.room }));
+            Until<RpcSceneInitialize>();
+            tcp.Send(LightMessageEncoder.PackMessage(new CmdSceneLoadComplete()));
+        }
+
+        public T Until<T>() { RunUntil(() => { tcp.Run(); return got.OfType<T>().Any(); }); return got.OfType<T>().First(); }
+    }
+
+    [Fact]
+    public void AnInvitedFriendJoinsTheRoomAndAWitnessWatches()
+    {
+        Call(ok => LocalPlayerDatabase.TouristLogin(ok));
+        uint me = LocalPlayerDatabase.LoginInfo.roleID;
+        Other friend = new Other(m_Web.Port, "friend-device"), witness = new Other(m_Web.Port, "witness-device");
+
+        // The invitation opens a private room; the friend hears of it once that room runs.
+        Call(ok => GameHttpManager.Inst.Send<HttpResponseBase>(new HttpRequestInviteFriends { roleIDs = new[] { friend.login.roleID } }, null, ok));
+        HttpResponseStartGame start = Enter(GamePlayMode.SINGLE);
+        Assert.NotEqual(0, start.areaIP.room);
+        RunUntil(() => InGameSceneMP.Inst.PlayerID == me);
+        InviterInfo inviter = friend.Post<HttpResponseBeInvitedStatus>(typeof(HttpRequestBeInvitedStatus)).inviters.Single();
+        Assert.Equal(me, inviter.roleID);
+
+        // The friend joins as FriendInviteItem does; the player sees its name come.
+        friend.Enter(me, JoinType.JOIN_FRIEND);
+        Assert.Equal(friend.login.roleID, friend.Until<RpcReSpawn>().playerID);
+        RunUntil(() => InGameSceneMP.Inst.GetNameInfo(friend.login.roleID) != null);
+        Assert.Equal("Other" + friend.login.roleID, InGameSceneMP.Inst.GetNameInfo(friend.login.roleID).name);
+
+        // A witness follows the player: it is shown the player, and the player its count.
+        witness.Enter(me, JoinType.JOIN_WITNESS);
+        RpcReSpawn watched = witness.Until<RpcReSpawn>();
+        Assert.Equal(me, watched.playerID);
+        Assert.Equal("Tester", watched.playerNameInfo.name);
+        RunUntil(() => m_Client.witnesses != null && m_Client.witnesses.num == 1);
+        witness.Until<RpcSlitherHeadSync>();
     }
 }
