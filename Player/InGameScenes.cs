@@ -199,7 +199,7 @@ public static partial class Scenes
         InGameOverInfiniteUI over = Popup<InGameOverInfiniteUI>(g.lobby, "InGameOverInfinite");
         over.gameObject.SetActive(false);
         over.m_ScoreText = Label(over, "Score");
-        over.m_ScoreText.gameObject.AddComponent<UINumberEffect>();
+        over.m_ScoreText.gameObject.AddComponent<UINumberEffect>().m_AnimateOnStart = true;
         over.m_TotalKillCount = Label(over, "TotalKill");
         over.m_HistoryScoreText = Label(over, "HistoryScore");
         over.m_Best = Node(over, "Best").gameObject;

@@ -23,7 +23,7 @@ namespace GameServer
         }
 
         static readonly string[] TeamNames = { "", "红队", "绿队", "黄队" };
-        static readonly AnimationCurve WidthToView = new AnimationCurve(new Keyframe(0.5f, 8), new Keyframe(3, 20));
+        static readonly AnimationCurve WidthToView = new AnimationCurve(new Keyframe(0.5f, 8), new Keyframe(3, 16));
         static List<RandNameInfo> s_Names;
         static IdBasedList<AISkinInfo> s_AISkins;
 
@@ -51,6 +51,7 @@ namespace GameServer
             PlayMode = playMode;
             Private = priv;
             m_TimeTotal = seconds;
+            m_Params.initialScore = 10;
             if (s_Names == null)
             {
                 CSVReader.LoadCSVTable(Resources.Load<TextAsset>("Tables/RandomName").text, out s_Names, 0);
@@ -205,9 +206,10 @@ namespace GameServer
 
         void Spawn(Member m)
         {
-            Vector2 pos;
-            SnakeCore.FindBestFitPosition(m_Scene, m_Params.emptySize, m_Params.tryFitCount, true, Vector2.zero, out pos);
-            SnakeCore.CreateSlitherPlayer(m_Scene, m.RoleID, m_Params.initialScore, (uint)m.Name.skinID, pos, Vector2.right);
+            // A free place inside the arena, heading for the middle.
+            Vector2 pos, center = Vector2.one * m_SceneParams.radius;
+            SnakeCore.FindBestFitPosition(m_Scene, m_Params.emptySize, m_Params.tryFitCount, false, Vector2.zero, out pos);
+            SnakeCore.CreateSlitherPlayer(m_Scene, m.RoleID, m_Params.initialScore, (uint)m.Name.skinID, pos, (center - pos).normalized);
             m.Alive = true;
             m_LastScore[m.RoleID] = m_Params.initialScore;
             Watch(m, m.RoleID);

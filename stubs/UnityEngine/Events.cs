@@ -1,4 +1,6 @@
-// Stand-in for the engine's UnityEngine.Events: UnityEvent with runtime listeners.
+// Stand-in for the engine's UnityEngine.Events: UnityEvent with its listeners. Listeners added while a scene is
+// built stand for the calls a scene file wires, so Instantiate copies them (see Clone in Object.cs).
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
@@ -6,23 +8,26 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
 
-    public abstract class UnityEventBase { }
+    public abstract class UnityEventBase
+    {
+        internal readonly List<Delegate> m_Calls = new List<Delegate>(), m_Persistent = new List<Delegate>();
+        internal void Add(Delegate call) { m_Calls.Add(call); if (Engine.Loading) m_Persistent.Add(call); }
+        internal void Remove(Delegate call) { m_Calls.Remove(call); m_Persistent.Remove(call); }
+    }
 
-    [System.Serializable]
+    [Serializable]
     public class UnityEvent : UnityEventBase
     {
-        readonly List<UnityAction> m_Calls = new List<UnityAction>();
-        public void AddListener(UnityAction call) { m_Calls.Add(call); }
-        public void RemoveListener(UnityAction call) { m_Calls.Remove(call); }
+        public void AddListener(UnityAction call) { Add(call); }
+        public void RemoveListener(UnityAction call) { Remove(call); }
         public void Invoke() { foreach (UnityAction a in m_Calls.ToArray()) a(); }
     }
 
-    [System.Serializable]
+    [Serializable]
     public class UnityEvent<T0> : UnityEventBase
     {
-        readonly List<UnityAction<T0>> m_Calls = new List<UnityAction<T0>>();
-        public void AddListener(UnityAction<T0> call) { m_Calls.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { m_Calls.Remove(call); }
+        public void AddListener(UnityAction<T0> call) { Add(call); }
+        public void RemoveListener(UnityAction<T0> call) { Remove(call); }
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in m_Calls.ToArray()) a(arg0); }
     }
 }

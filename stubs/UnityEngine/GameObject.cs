@@ -84,12 +84,13 @@ namespace UnityEngine
             foreach (Behaviour b in list) if (b.m_IsEnabled) b.DoDisable();
         }
 
-        static void Collect(GameObject go, List<Behaviour> list)
+        // The root is taken whatever its own state (it has just been switched); inactive children are skipped.
+        static void Collect(GameObject go, List<Behaviour> list, bool root = true)
         {
-            if (!go.m_ActiveSelf) return;
+            if (!root && !go.m_ActiveSelf) return;
             go.m_Awoken = true;
             foreach (Component c in go.m_Components.ToArray()) if (c is Behaviour) list.Add((Behaviour)c);
-            foreach (Transform t in go.m_Transform.m_Children.ToArray()) Collect(t.gameObject, list);
+            foreach (Transform t in go.m_Transform.m_Children.ToArray()) Collect(t.gameObject, list, false);
         }
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
@@ -107,7 +108,8 @@ namespace UnityEngine
 
         internal Component AddComponentNoAwake(Type type)
         {
-            if (type == typeof(RectTransform)) { UseRectTransform(); return m_Transform; }
+            if (type == typeof(RectTransform)) UseRectTransform();
+            if (typeof(Transform).IsAssignableFrom(type)) return m_Transform;
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (Type t in new[] { r.m_Type0, r.m_Type1 })
                     if (t != null && GetComponent(t) == null) AddComponent(t);

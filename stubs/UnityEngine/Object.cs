@@ -146,7 +146,17 @@ namespace UnityEngine
             if (v is Object) { Object o; return map.TryGetValue((Object)v, out o) ? o : v; }
             Type t = v.GetType();
             if (t.IsPrimitive || t.IsEnum || v is string || t.IsValueType) return v;
-            if (v is Events.UnityEventBase) return Activator.CreateInstance(t);
+            if (v is Events.UnityEventBase)
+            {
+                Events.UnityEventBase e = (Events.UnityEventBase)Activator.CreateInstance(t);
+                foreach (Delegate d in ((Events.UnityEventBase)v).m_Persistent)
+                {
+                    Object target = d.Target as Object, mapped;
+                    Delegate c = target != null && map.TryGetValue(target, out mapped) ? Delegate.CreateDelegate(d.GetType(), mapped, d.Method) : d;
+                    e.m_Calls.Add(c); e.m_Persistent.Add(c);
+                }
+                return e;
+            }
             if (v is Array)
             {
                 Array a = (Array)v, c = Array.CreateInstance(t.GetElementType(), a.Length);

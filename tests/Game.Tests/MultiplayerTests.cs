@@ -52,7 +52,7 @@ public class MultiplayerTests : EngineTest
     public MultiplayerTests()
     {
         int port = FreePorts();
-        AreaServer.RoomSeconds = 15;
+        AreaServer.RoomSeconds = 25;
         m_Area = new AreaServer(port + 1).Start();
         m_Web = WebServer.Start(port);
         GameMessageRoute.Inst = null; // the route table of an earlier test's web server
@@ -196,7 +196,7 @@ public class MultiplayerTests : EngineTest
         // The server makes the player once the scene is loaded, names it, and syncs its view.
         RunUntil(() => InGameSceneMP.Inst.PlayerID == me && PlayerController.Inst != null);
         Assert.Equal("Tester", InGameSceneMP.Inst.PlayerNameInfo.name);
-        Assert.True(InGameSceneMP.Inst.TimeLeft > 5 && InGameSceneMP.Inst.TimeLeft <= 15);
+        Assert.True(InGameSceneMP.Inst.TimeLeft > 15 && InGameSceneMP.Inst.TimeLeft <= 25);
         Assert.Equal(Vector2.one * m_Client.init.sceneRadius, InGameSceneMP.Inst.Center);
         RunUntil(() => m_Client.Mine != null && m_Client.rank != null && m_Client.map != null && InGameSceneMP.Inst.Slithers.Count > 1);
         Assert.Contains(m_Client.map.slithers, s => s.id == me);
@@ -228,7 +228,7 @@ public class MultiplayerTests : EngineTest
         Assert.Equal(me, m_Client.respawns[1].playerID);
 
         // At the time limit: the ranks, the summary, the rewards from the web server, then the end.
-        RunUntil(() => InGameSceneMP.Inst.IsGameOver, 25);
+        RunUntil(() => InGameSceneMP.Inst.IsGameOver, 30);
         Assert.NotNull(GameRuntimeMP.GameOverRanks.mvp.nameInfo);
         Assert.True(GameRuntimeMP.GameOverRanks.lengthRanks.Length > 0);
         Assert.Equal(me, GameRuntimeMP.GameOverSelfRank.lengthRank.id);

@@ -85,7 +85,7 @@ public class StoreTests : EngineTest
 
     void AssertTip(int error) { Assert.Contains(m_Tips.GetComponentsInChildren<Text>(), t => t.text.Contains(LocalResources.ErrorTable.Get(error).Error)); }
 
-    Player Me { get { return m_Web.Handlers.Players[LocalPlayerDatabase.LoginInfo.roleID]; } }
+    GameServer.Player Me { get { return m_Web.Handlers.Players[LocalPlayerDatabase.LoginInfo.roleID]; } }
     static int Pieces(int skinID) { SkinPieceInfo p = LocalPlayerDatabase.FindSkinPieceInfo(skinID); return p == null ? 0 : p.pieceNum; }
     static void RefreshAssets() { Call(ok => LocalPlayerDatabase.RefreshAssetsInfo().onSuccess = ok); }
 
