@@ -64,7 +64,7 @@ public static class Player
         switch (p[0])
         {
             case "show": Show(p.Length > 1 ? Find(line.Substring(5).Trim()) : null); break;
-            case "click": PointerInput.Click(Find(Arg(p, 1))); break;
+            case "click": PointerInput.Click(Find(line.Substring(5).Trim())); break;
             case "type": PointerInput.Type(Find(Arg(p, 1)), p.Length > 2 ? p[2] : ""); break;
             case "key":
                 {
@@ -100,9 +100,22 @@ public static class Player
         return p[i];
     }
 
+    // As GameObject.Find; a name may end in #n to take the n-th (from 0) active object of that name there.
     static GameObject Find(string path)
     {
-        GameObject go = GameObject.Find(path);
+        GameObject go = path.Contains('#') ? null : GameObject.Find(path);
+        if (go == null && path.Contains('#'))
+        {
+            IEnumerable<GameObject> at = Engine.AllObjects();
+            foreach (string part in path.Trim('/').Split('/'))
+            {
+                string[] n = part.Split('#');
+                at = at.Where(g => g.name == n[0] && g.activeInHierarchy).Skip(n.Length > 1 ? int.Parse(n[1]) : 0).Take(1)
+                    .SelectMany(g => g.transform.Cast<Transform>().Select(t => t.gameObject).Prepend(g)).ToList();
+                go = at.FirstOrDefault();
+                at = at.Skip(1);
+            }
+        }
         if (go == null) throw new ArgumentException("no active object at " + path);
         return go;
     }

@@ -26,6 +26,13 @@ public static partial class Scenes
         return c;
     }
 
+    static Button Answer(Component parent, string name, UnityEngine.Events.UnityAction onClick)
+    {
+        Button b = Child<Button>(parent, name);
+        b.onClick.AddListener(onClick);
+        return b;
+    }
+
     // A UILobby with its popup layer: the message box (its labels sit on the buttons, as UIMessageBox
     // expects) and the tips box.
     static UILobby Lobby(string name)
@@ -36,9 +43,9 @@ public static partial class Scenes
         UIMessageBox box = Popup<UIMessageBox>(lobby, "MessageBox");
         box.m_Title = Child<Text>(box, "Title");
         box.m_Message = Child<Text>(box, "Message");
-        box.m_OK = Child<Text>(Child<Button>(box, "OK"), "Text");
-        box.m_Yes = Child<Text>(Child<Button>(box, "Yes"), "Text");
-        box.m_No = Child<Text>(Child<Button>(box, "No"), "Text");
+        box.m_OK = Child<Text>(Answer(box, "OK", box.OnConfirm), "Text");
+        box.m_Yes = Child<Text>(Answer(box, "Yes", box.OnConfirm), "Text");
+        box.m_No = Child<Text>(Answer(box, "No", box.OnCancel), "Text");
         lobby.m_MessageBox = box;
         lobby.m_TipsBox = Child<UITipsBox>(lobby, "Tips");
         lobby.m_TipsBox.m_TipsItemTemplate = Child<Text>(lobby.m_TipsBox, "Item").gameObject;
@@ -115,6 +122,7 @@ public static partial class Scenes
             tip.m_FansTipContainer = tip.m_FansTipText.transform.parent.gameObject;
             tip.m_FlowerTipText = Child<Text>(Child<Button>(lobby.m_Home, "FlowerTip"), "Text");
             tip.m_FlowerTipContainer = tip.m_FlowerTipText.transform.parent.gameObject;
+            AccountPopups(lobby);
         }));
         Engine.Scenes.Add(new("Guide1", () => { }));
         Engine.Scenes.Add(new("Guide2", () => { }));

@@ -47,7 +47,7 @@ public class InviteFriendQQPanelUI : MonoBehaviour
         if (InviteQQfriend.MyInviteQQFriendInfo != null)
         {
             GameMessages.HttpInviteQQFriendInfo inviteFriend = InviteQQfriend.MyInviteQQFriendInfo;
-            m_InviteNumTxt.GetComponent<Text>().text = string.Format(Localization.InviteQfriendNumTxt, inviteFriend.inviteNum);
+            m_InviteNumTxt.GetComponent<Text>().text = string.Format(Localization.InviteQfriendNumTxt, inviteFriend.inviteNum, inviteFriend.awardTxt);
             // awardType 1 shows the receive button. 0 and missing info keep the receive label on
             // the other button. Any other value switches that label to the received text.
             if (inviteFriend.awardType == 1)

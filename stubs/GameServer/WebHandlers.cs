@@ -105,7 +105,7 @@ namespace GameServer
             return new HttpResponseLogin
             {
                 authKey = p.authKey, accountName = p.accountName, roleID = p.roleID, serverTimeStamp = Now,
-                lastLoginTimeStamp = p.lastLoginTime, sign = Sign(p, p.lastLoginTime),
+                lastLoginTimeStamp = p.lastLoginTime, sign = Sign(p, p.lastLoginTime), changeAccountNameTimeStamp = NameTimeOf(p),
             };
         }
 
@@ -126,7 +126,7 @@ namespace GameServer
             int today = (Now + 8 * 3600) / 86400 * 86400 - 8 * 3600; // days turn at midnight, Beijing time
             return AddRelationCounts(new HttpResponsePlayerInfo
             {
-                publicInfo = PublicInfo(p), phone = "", gold = p.gold, diamonds = p.diamonds,
+                publicInfo = PublicInfo(p), phone = PhoneOf(p), gold = p.gold, diamonds = p.diamonds,
                 serverOverDayTimeStamp = today + 86400,
                 skinsOwned = p.skins.ToArray(), currentSkin = p.skins.FirstOrDefault(s => s.skinID == p.currentSkin) ?? new SkinInfo(),
                 skinsOwnedPiece = new SkinPieceInfo[0],

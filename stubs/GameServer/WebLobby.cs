@@ -324,7 +324,7 @@ namespace GameServer
             if (!l.inviteBox && l.qqInvites >= InviteAwardNeed) { l.inviteBox = true; GiveBox(p, InviteBox, BoxType.Invite); }
             return new HttpInviteQQFriendInfo
             {
-                awardTxt = "邀请" + InviteAwardNeed + "位QQ好友可领取宝箱", boxId = InviteBox, inviteNum = l.qqInvites,
+                awardTxt = m_BoxTable.Get(InviteBox).Name, boxId = InviteBox, inviteNum = l.qqInvites,
                 awardType = !l.inviteBox ? 0 : DueBox(p, BoxType.Invite) != 0 ? 1 : 2,
             };
         }
