@@ -99,6 +99,8 @@ public static partial class Scenes
         lobby.m_TipsDialog.gameObject.SetActive(false);
         lobby.m_Home = g.hud = UI<RectTransform>(lobby, "HUD");
         g.hud.sizeDelta = new Vector2(Screen.width, Screen.height);
+        // The HUD covers the screen, as an overlay canvas does: the swipe area gets presses anywhere on it.
+        g.hud.localPosition = new Vector3(Screen.width / 2, Screen.height / 2, 0);
         ui.m_Black = UI<CanvasGroup>(lobby, "BlackScreen");
 
         SwipeController swipe = UI<SwipeController>(g.hud, "Swipe");

@@ -134,7 +134,7 @@ namespace GameServer
                 m.Conn.Close();
             m.Conn = conn;
             m.Witness = ticket.witness;
-            m.Follow = ticket.followID;
+            m.Follow = ticket.witness ? ticket.followID : login.roleID;
             m.Loaded = false;
             m.Name.name = login.name;
             m.Name.skinID = login.skinID;

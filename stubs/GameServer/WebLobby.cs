@@ -24,8 +24,6 @@ namespace GameServer
             { "GUIDE2", new[] { new ExchangeRewardInfo { itemID = 1, itemCount = 300 }, new ExchangeRewardInfo { itemID = 2, itemCount = 10 } } },
             { "WELCOME", new[] { new ExchangeRewardInfo { itemID = 2, itemCount = 50 }, new ExchangeRewardInfo { itemID = 8, itemCount = 2 } } },
         };
-        /// <summary>Where the feedback goes, one line each.</summary>
-        public System.IO.TextWriter AdviceLog = Console.Out;
 
         /// <summary>A player's lobby state.</summary>
         class LobbyState
@@ -226,8 +224,8 @@ namespace GameServer
             Player o = Players.Values.FirstOrDefault(x => x.accountName == (r.otherAccount ?? "").Trim());
             if (o == null) return Error<HttpResponseReGetShareReward>(102, "no account " + r.otherAccount);
             if (o == p || o.createTime < p.createTime || PhoneOf(o) != (r.otherPhone ?? "").Trim()) return Error<HttpResponseReGetShareReward>(1, "not a newcomer of this share");
+            if (Share(null, p).todayGetShareReward >= ShareRewardsPerDay) return Error<HttpResponseReGetShareReward>(1, "no more share rewards today");
             if (!m_ShareClaimed.Add(o.roleID)) return Error<HttpResponseReGetShareReward>(1, "already rewarded");
-            if (Share(null, p).todayGetShareReward >= ShareRewardsPerDay) { m_ShareClaimed.Remove(o.roleID); return Error<HttpResponseReGetShareReward>(1, "no more share rewards today"); }
             l.shareToday++;
             l.shareAll++;
             p.diamonds += ShareRewardDiamonds;
@@ -313,7 +311,7 @@ namespace GameServer
         {
             string advice = (r.advice ?? "").Trim();
             if (advice == "") return Error<HttpResponseBase>(1, "empty advice");
-            lock (AdviceLog) AdviceLog.WriteLine("advice from " + p.roleID + " (" + p.accountName + "): " + advice);
+            lock (WebServer.Log) WebServer.Log.WriteLine("advice from " + p.roleID + " (" + p.accountName + "): " + advice);
             return new HttpResponseBase();
         }
 

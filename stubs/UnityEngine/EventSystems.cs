@@ -1,5 +1,6 @@
 // Stand-in for the engine's UnityEngine.EventSystems: UIBehaviour, pointer event data and handlers, the event system, and the Player's pointer input.
 using System;
+using System.Linq;
 using System.Collections.Generic;
 using UnityEngine.UI;
 
@@ -72,6 +73,35 @@ namespace UnityEngine.EventSystems
             if (press == null) return;
             Execute<IPointerUpHandler>(press, h => h.OnPointerUp(e));
             if (press == click) Execute<IPointerClickHandler>(press, h => h.OnPointerClick(e));
+        }
+
+        static GameObject s_Pressed;
+
+        /// <summary>The left button goes down or up at the mouse position: the pointer-down handler whose rect holds it
+        /// (the last in hierarchy order, the one drawn on top) gets the press, and the same object the release.</summary>
+        internal static void MouseButton(bool down)
+        {
+            PointerEventData e = new PointerEventData(null) { position = Input.mousePosition, pointerId = -1, button = PointerEventData.InputButton.Left };
+            e.pressPosition = e.position;
+            if (down)
+            {
+                s_Pressed = Engine.AllObjects().LastOrDefault(go => go.activeInHierarchy && Holds(go, e.position) && Handler<IPointerDownHandler>(go) == go);
+                if (s_Pressed != null) Execute<IPointerDownHandler>(s_Pressed, h => h.OnPointerDown(e));
+            }
+            else if (s_Pressed != null)
+            {
+                Execute<IPointerUpHandler>(s_Pressed, h => h.OnPointerUp(e));
+                s_Pressed = null;
+            }
+        }
+
+        static bool Holds(GameObject go, Vector2 p)
+        {
+            RectTransform rt = go.transform as RectTransform;
+            if (rt == null) return false;
+            Vector3[] c = new Vector3[4];
+            rt.GetWorldCorners(c);
+            return p.x >= c[0].x && p.x <= c[2].x && p.y >= c[0].y && p.y <= c[2].y;
         }
 
         /// <summary>Types text into the InputField of go (or its parents) as a user does: it replaces the selected text, then the edit ends.</summary>

@@ -20,6 +20,7 @@ namespace UnityEngine
         {
             if (down == s_Held.Contains(key)) return;
             if (down) { s_Held.Add(key); s_Down.Add(key); } else { s_Held.Remove(key); s_Up.Add(key); }
+            if (key == KeyCode.Mouse0) EventSystems.PointerInput.MouseButton(down);
         }
         internal static void EndFrame() { s_Down.Clear(); s_Up.Clear(); }
 

@@ -122,11 +122,10 @@ public class MultiplayerTests : EngineTest
         bm.m_RandomCircleRadius = bm.m_RandomCirclePeriod = new AnimationCurve(new Keyframe(0, 0.1f), new Keyframe(1, 1));
         InGameSceneMP scene = new GameObject("InGameScene").AddComponent<InGameSceneMP>();
         scene.m_Camera = cam.GetComponent<Camera>();
-        scene.m_WidthToView = new AnimationCurve(new Keyframe(0.5f, 8), new Keyframe(3, 20));
+        scene.m_WidthToView = new AnimationCurve(new Keyframe(0.5f, 8), new Keyframe(3, 16));
         scene.m_PlayerPrefab = SlitherPrefab("PlayerSlither", prefabs.transform, true);
         scene.m_OtherPrefab = SlitherPrefab("OtherSlither", prefabs.transform, false);
         scene.m_SlitherContainer = new GameObject("Slithers").transform;
-        scene.OnGameEnd = new UnityEngine.Events.UnityEvent();
     }
 
     static Slither SlitherPrefab(string name, Transform parent, bool player)
@@ -209,7 +208,7 @@ public class MultiplayerTests : EngineTest
         Assert.Equal(7, m_Client.pong.i);
 
         // The player controller steers with CmdTurn: the head turns to the way it is told, then to the
-        // border, where the player dies.
+        // border, where the player dies (unless a body is in the way).
         SlitherHeadInfo h = m_Client.Mine;
         Vector2 outward = (h.head - InGameSceneMP.Inst.Center).normalized;
         Vector2 side = new Vector2(-outward.y, outward.x);
@@ -220,7 +219,9 @@ public class MultiplayerTests : EngineTest
         PlayerController.Inst.SetTargetDirection(outward);
         RunUntil(() => dead, 15);
         RunUntil(() => m_Client.killers.Count > 0);
-        Assert.Equal(0u, m_Client.killers[0].killer);
+        // The border (0), or a slither met on the way.
+        uint killer = m_Client.killers[0].killer;
+        Assert.True(killer == 0 || InGameSceneMP.Inst.GetNameInfo(killer) != null);
 
         // CmdReSpawn, as the respawn screen sends it, brings the player back.
         GameNetManager.Inst.Send(new CmdReSpawn());
