@@ -26,7 +26,7 @@ public static partial class Scenes
         return c;
     }
 
-    static Button Answer(Component parent, string name, UnityEngine.Events.UnityAction onClick)
+    static Button Wire(Component parent, string name, UnityEngine.Events.UnityAction onClick)
     {
         Button b = Child<Button>(parent, name);
         b.onClick.AddListener(onClick);
@@ -43,9 +43,9 @@ public static partial class Scenes
         UIMessageBox box = Popup<UIMessageBox>(lobby, "MessageBox");
         box.m_Title = Child<Text>(box, "Title");
         box.m_Message = Child<Text>(box, "Message");
-        box.m_OK = Child<Text>(Answer(box, "OK", box.OnConfirm), "Text");
-        box.m_Yes = Child<Text>(Answer(box, "Yes", box.OnConfirm), "Text");
-        box.m_No = Child<Text>(Answer(box, "No", box.OnCancel), "Text");
+        box.m_OK = Child<Text>(Wire(box, "OK", box.OnConfirm), "Text");
+        box.m_Yes = Child<Text>(Wire(box, "Yes", box.OnConfirm), "Text");
+        box.m_No = Child<Text>(Wire(box, "No", box.OnCancel), "Text");
         lobby.m_MessageBox = box;
         lobby.m_TipsBox = Child<UITipsBox>(lobby, "Tips");
         lobby.m_TipsBox.m_TipsItemTemplate = Child<Text>(lobby.m_TipsBox, "Item").gameObject;
@@ -103,6 +103,12 @@ public static partial class Scenes
             ui.m_WitnessButton = Child<Button>(buttons, "Witness").gameObject;
             ui.m_MatchButton = Child<Button>(buttons, "Match").gameObject;
             ui.m_CarnivalButton = Child<Button>(buttons, "Carnival").gameObject;
+            Wire(lobby.m_Home, "Play", ui.OnStartGameClicked);
+            Wire(lobby.m_Home, "PlayTeam", ui.OnStartGameTeamClicked);
+            Wire(lobby.m_Home, "Infinite", ui.OnStartInfiniteClicked);
+            Wire(lobby.m_Home, "Guide1", () => ui.OnGuideButtonClicked(1));
+            Wire(lobby.m_Home, "Guide2", () => ui.OnGuideButtonClicked(2));
+            Wire(lobby.m_Home, "RandomName", ui.RandomName);
             NoticeUI notice = Popup<NoticeUI>(lobby, "Notice");
             notice.m_Content = Child<Text>(notice, "Content").gameObject;
             ui.m_NoticeUI = notice.GetComponent<UIPopup>();

@@ -297,55 +297,80 @@ namespace GameServer
             {
                 lock (this)
                 {
-                    lock (m_NewConns)
+                    try
                     {
-                        m_Conns.AddRange(m_NewConns);
-                        m_NewConns.Clear();
+                        Tick(clock);
                     }
-                    foreach (Conn c in m_Conns.ToArray())
+                    catch (Exception e)
                     {
-                        c.Tcp.Run();
-                        if (!c.Closed && !c.Tcp.IsConnected)
-                            c.Close();
-                    }
-                    foreach (Conn c in m_Conns.Where(c => c.Closed).ToList())
-                    {
-                        m_Conns.Remove(c);
-                        if (c.Udp != null)
-                            m_UdpConns.Remove(c.Udp);
-                        if (c.Member != null && c.Member.Conn == c)
-                            c.Member.Conn = null;
-                    }
-                    List<KeyValuePair<IPEndPoint, object>> udp;
-                    lock (m_UdpIn)
-                    {
-                        udp = new List<KeyValuePair<IPEndPoint, object>>(m_UdpIn);
-                        m_UdpIn.Clear();
-                    }
-                    foreach (var kv in udp)
-                    {
-                        Conn c;
-                        m_UdpConns.TryGetValue(kv.Key, out c);
-                        Handle(c, kv.Value, kv.Key);
-                    }
-                    float now = (float)clock.Elapsed.TotalSeconds;
-                    foreach (Room room in m_Rooms.ToArray())
-                    {
-                        if (!room.Over)
-                            room.Update(now);
-                        if (room.Over)
-                        {
-                            m_Rooms.Remove(room);
-                            foreach (var kv in m_Tickets.Where(kv => kv.Value.room == room).ToList())
-                                m_Tickets.Remove(kv.Key);
-                        }
+                        Console.WriteLine("area server: " + e);
                     }
                 }
                 Thread.Sleep(8);
             }
         }
 
+        void Tick(Stopwatch clock)
+        {
+            lock (m_NewConns)
+            {
+                m_Conns.AddRange(m_NewConns);
+                m_NewConns.Clear();
+            }
+            foreach (Conn c in m_Conns.ToArray())
+            {
+                c.Tcp.Run();
+                if (!c.Closed && !c.Tcp.IsConnected)
+                    c.Close();
+            }
+            foreach (Conn c in m_Conns.Where(c => c.Closed).ToList())
+            {
+                m_Conns.Remove(c);
+                if (c.Udp != null)
+                    m_UdpConns.Remove(c.Udp);
+                if (c.Member != null && c.Member.Conn == c)
+                    c.Member.Conn = null;
+            }
+            List<KeyValuePair<IPEndPoint, object>> udp;
+            lock (m_UdpIn)
+            {
+                udp = new List<KeyValuePair<IPEndPoint, object>>(m_UdpIn);
+                m_UdpIn.Clear();
+            }
+            foreach (var kv in udp)
+            {
+                Conn c;
+                m_UdpConns.TryGetValue(kv.Key, out c);
+                Handle(c, kv.Value, kv.Key);
+            }
+            float now = (float)clock.Elapsed.TotalSeconds;
+            foreach (Room room in m_Rooms.ToArray())
+            {
+                if (!room.Over)
+                    room.Update(now);
+                if (room.Over)
+                {
+                    m_Rooms.Remove(room);
+                    foreach (var kv in m_Tickets.Where(kv => kv.Value.room == room).ToList())
+                        m_Tickets.Remove(kv.Key);
+                }
+            }
+        }
+
+        // A message that fails is logged and dropped, so it can't stop the others.
         void Handle(Conn c, object msg, IPEndPoint udp)
+        {
+            try
+            {
+                HandleMessage(c, msg, udp);
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("area server: " + msg.GetType().Name + ": " + e);
+            }
+        }
+
+        void HandleMessage(Conn c, object msg, IPEndPoint udp)
         {
             Ticket t;
             if (msg is CmdLogin)
