@@ -11,6 +11,7 @@ public static partial class Scenes
 {
     static void AddInGameScenes()
     {
+        InGameScene("MultiPlayer", MultiPlayer);
         InGameScene("Infinite", Infinite);
         InGameScene("Guide1", () => Guide(1, 0, "滑动屏幕控制方向, 沿着箭头吃掉豆子<br>按下加速按钮完成引导"));
         InGameScene("Guide2", () => Guide(2, 3, "让其他蛇撞上你的身体, 吃掉它留下的豆子<br>按下加速按钮完成引导"));
@@ -57,16 +58,23 @@ public static partial class Scenes
     // What both kinds of offline scene hold.
     static InGame InGameBase(float radius, uint beanCount, int aiCount)
     {
-        InGame g = new InGame();
-        InGameSceneSP sp = g.sp = Add<InGameSceneSP>("InGameScene");
+        InGameSceneSP sp = Add<InGameSceneSP>("InGameScene");
         sp.m_SceneParams.radius = radius;
         sp.m_SceneParams.initialBeanCount = beanCount;
         sp.m_ServerParams.aiCount = aiCount;
         sp.m_ServerParams.initialScore = 10;
         sp.m_ServerParams.aiRatio = new[] { new LocalServerSP.AIRatio { level1 = 0.5f, level2 = 0.3f, level3 = 0.2f } };
-        sp.m_WidthToView = Curve(0.5f, 8, 3, 16);
+        InGame g = InGameBase(sp, radius);
+        g.sp = sp;
         g.fsm = sp.gameObject.AddComponent<PlayMakerFSM>();
+        return g;
+    }
 
+    // What every in-game scene holds around its driver: camera, prefabs, beans, HUD and respawn screen.
+    static InGame InGameBase(InGameScene sp, float radius)
+    {
+        InGame g = new InGame();
+        sp.m_WidthToView = Curve(0.5f, 8, 3, 16);
         Camera cam = Add<PlayerCamera>("Main Camera").GetComponent<Camera>();
         cam.tag = "MainCamera";
         cam.transform.position = new Vector3(radius, radius, -10);

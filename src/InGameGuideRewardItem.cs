@@ -20,7 +20,7 @@ public class InGameGuideRewardItem : MonoBehaviour
         DropItem dropItem = LocalResources.DropItemTable.Get(m_Reward.itemID);
 
         m_ItemName.text = dropItem.Name;
-        m_ItemCount.text = string.Format(Localization.CountFormat, dropItem.Name, m_Reward.itemCount);
+        m_ItemCount.text = string.Format(Localization.CountFormat, m_Reward.itemCount);
 
         // Coin and diamond use fixed sprites at a square size; other items use their table icon at
         // a non-square size.

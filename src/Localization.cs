@@ -158,7 +158,7 @@ public class Localization
     /// <summary>
     /// Takes two values, e.g. ("宝石", 5) gives "宝石 X 5".
     /// </summary>
-    public static string CountFormat = "{0} X {1}";
+    public static string CountFormat = "X {0}";
 
     public static string NoteContent = "请在更多游戏中敬请期待创意游戏\n或者等等朋友的组队游戏";
     public static string TodayTopLen = "今日最好成绩由{0}米更新到{1}米";

@@ -69,7 +69,7 @@ namespace GameServer
                 accelerateSecHis = his(o => o.accelerateSecCur), smallKillBigHis = his(o => o.smallKillBigCur),
                 finalLengthAvg = avg(o => o.finalLengthCur), maxLengthAvg = avg(o => o.maxLengthCur), continueKillAvg = avg(o => o.continueKillCur),
                 accelerateSecAvg = avg(o => o.accelerateSecCur), smallKillBigAvg = avg(o => o.smallKillBigCur),
-                box = new BoxItemInfo { boxPosition = -1 },
+                box = GiveBox(p, res.rank == 1 ? MvpBox : FirstBox, BoxType.Store), // the winner's box is the MVP box
             };
             resp.newLevelInfo = PublicInfo(p).levelInfo;
             games.Add(res);
@@ -105,7 +105,11 @@ namespace GameServer
             int coins = 10 + length / 20 + 5 * res.kills + (res.rank >= 1 && res.rank <= 3 ? 40 - 10 * res.rank : 0);
             res.addExp = 10 + length / 10 + 5 * res.kills;
             p.gold += coins;
+            int level = p.level;
             for (p.exp += res.addExp; p.exp >= p.NextExp; p.level++) p.exp -= p.NextExp;
+            // The level reward boxes of the Box table (levels 5 and 10) wait to be opened by type.
+            if (level < 5 && p.level >= 5) GiveBox(p, 4, BoxType.Level);
+            if (level < 10 && p.level >= 10) GiveBox(p, 8, BoxType.Level);
             return coins;
         }
     }

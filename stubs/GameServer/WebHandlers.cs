@@ -129,7 +129,7 @@ namespace GameServer
                 publicInfo = PublicInfo(p), phone = PhoneOf(p), gold = p.gold, diamonds = p.diamonds,
                 serverOverDayTimeStamp = today + 86400,
                 skinsOwned = p.skins.ToArray(), currentSkin = p.skins.FirstOrDefault(s => s.skinID == p.currentSkin) ?? new SkinInfo(),
-                skinsOwnedPiece = new SkinPieceInfo[0],
+                skinsOwnedPiece = Pieces(p),
             }, p.roleID);
         }
 
@@ -200,6 +200,10 @@ namespace GameServer
             if (p.newFans > 0) { module.Add(1); status.Add(p.newFans); }
             if (p.newFlowers > 0) { module.Add(2); status.Add(p.newFlowers); }
             p.newFans = p.newFlowers = 0;
+            // Boxes waiting to be opened by type (WebStore.cs), and the rebate (WebLobby.cs).
+            foreach (KeyValuePair<int, BoxType> b in new[] { new KeyValuePair<int, BoxType>(3, BoxType.Level), new KeyValuePair<int, BoxType>(7, BoxType.Special) })
+                if (DueBox(p, b.Value) != 0) { module.Add(b.Key); status.Add(DueBox(p, b.Value)); }
+            if (RebateDue(p)) { module.Add(9); status.Add(1); }
             return new HttpResponseModuleStatus { module = module.ToArray(), status = status.ToArray() };
         }
 

@@ -11,7 +11,7 @@ namespace GameServer
 
     public partial class WebHandlers
     {
-        public const int BoxSlots = 4, FirstBox = 1, NewcomerBox = 6;
+        public const int BoxSlots = 4, FirstBox = 1, MvpBox = 3, NewcomerBox = 6;
 
         /// <summary>A player's pieces by skin id (0: universal pieces), box slots (null: empty; cdEndTimestamp 0: not unlocking) and the boxes due to open by type.</summary>
         public class Assets

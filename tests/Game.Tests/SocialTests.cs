@@ -147,8 +147,7 @@ public class SocialTests : EngineTest
         // The second sees a new fan in its fans list.
         Login("second-guest");
         HttpResponseModuleStatus status = Send(new HttpRequestModuleStatus());
-        Assert.Equal(new[] { 1 }, status.module);
-        Assert.Equal(new[] { 1 }, status.status);
+        Assert.Equal(1, status.status[Array.IndexOf(status.module, 1)]);
         GameRuntimeMP.NewFansNotificationState = ArrayUtility.Create(1, true);
         SocialViewUI fans = null;
         SocialItem template = null;
