@@ -11,7 +11,7 @@ namespace HutongGames.PlayMaker
     public class FsmInt { public int Value; public static implicit operator FsmInt(int v) { return new FsmInt { Value = v }; } }
     public class FsmBool { public bool Value; public static implicit operator FsmBool(bool v) { return new FsmBool { Value = v }; } }
     public class FsmString { public string Value = ""; public static implicit operator FsmString(string v) { return new FsmString { Value = v }; } }
-    public class FsmVector2 { public Vector2 Value; public static implicit operator FsmVector2(Vector2 v) { return new FsmVector2 { Value = v }; } }
+    public class FsmVector2 { public Vector2 Value; }
     public class FsmGameObject { public GameObject Value; public static implicit operator FsmGameObject(GameObject v) { return new FsmGameObject { Value = v }; } }
     public class FsmObject { public UnityEngine.Object Value; public static implicit operator FsmObject(UnityEngine.Object v) { return new FsmObject { Value = v }; } }
 

@@ -5,7 +5,6 @@ namespace UnityEngine
     {
         public float alpha = 1f;
         public bool interactable = true;
-        public bool blocksRaycasts = true;
     }
 
     public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
@@ -77,10 +76,6 @@ namespace UnityEngine
         Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
         float m_PixelsPerUnit = 100f;
 
-        internal static Sprite Create(Rect rect, Vector2 pivot, float pixelsPerUnit)
-        {
-            return new Sprite { m_Rect = rect, m_Pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), m_PixelsPerUnit = pixelsPerUnit };
-        }
         public Rect rect { get { return m_Rect; } }
         public Vector2 pivot { get { return m_Pivot; } }
         public Bounds bounds

@@ -107,7 +107,6 @@ namespace UnityEngine
         public TextAsset(string text) { m_Text = text; }
         readonly string m_Text;
         public string text { get { return m_Text; } }
-        public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(m_Text); } }
     }
 
     public static class Resources

@@ -298,7 +298,6 @@ namespace UnityEngine.UI
         public RectTransform content;
         public RectTransform viewport;
         public bool horizontal = true;
-        public bool vertical = true;
         public float elasticity = 0.1f;
 
         // 0 shows the bottom of the content, 1 its top.

@@ -130,6 +130,5 @@ namespace UnityEngine
             return o as T;
         }
 
-        public void Unload(bool unloadAllLoadedObjects) { m_Assets.Clear(); }
     }
 }
