@@ -169,7 +169,8 @@ public static partial class Scenes
             return s;
         }
 
-        // A page of a summary, at its state, with a Continue button that counts down to continuing.
+        // A page of a summary, at its state, with a Continue button whose countdown goes on to the next page, or on
+        // the last page continues.
         InGameSummaryPageUI SummaryPage(InGameSummaryUI s, State state, string name)
         {
             InGameSummaryPageUI p = UI<InGameSummaryPageUI>(s, name);
@@ -178,7 +179,7 @@ public static partial class Scenes
             c.onClick.AddListener(s.OnContinue);
             p.m_CountDown = c.gameObject.AddComponent<InGameCountdownUI>();
             p.m_CountDown.m_CountdownText = Label(c, "Countdown");
-            p.m_CountDown.m_OnComplete.AddListener(s.OnContinue);
+            p.m_CountDown.m_OnComplete.AddListener(state == s.m_EndState ? s.OnContinue : s.OnGoFoward);
             return p;
         }
 
@@ -203,6 +204,7 @@ public static partial class Scenes
             r.m_RankType = type;
             r.m_ResultItemTemplate = Row(r, "Item");
             r.m_SelfRank = Row(r, "Self");
+            r.m_SelfRank.gameObject.SetActive(type < InGameSummaryRankUI.RankType.TeamLengthRank);
             r.m_Content = Node(r, "Content");
         }
 
@@ -243,7 +245,10 @@ public static partial class Scenes
         bt.m_TopScorer = Best(best, "TopScorer");
         bt.m_ContinueButton = best.m_CountDown;
         InGameSummaryPageUI ranks = SummaryPage(single, State.ShowRanks, "Ranks");
-        ranks.gameObject.AddComponent<InGameSummaryRanksUI>().m_ContiueCountDown = ranks.m_CountDown;
+        InGameSummaryRanksUI ranksUI = ranks.gameObject.AddComponent<InGameSummaryRanksUI>();
+        ranksUI.m_ContiueCountDown = ranks.m_CountDown;
+        ranksUI.m_WitnessMode = Label(ranks, "WitnessMode", "观战结束").gameObject;
+        ranksUI.m_WitnessMode.SetActive(false);
         Ranks(ranks, "LengthRank", InGameSummaryRankUI.RankType.LengthRank);
         Ranks(ranks, "KillRank", InGameSummaryRankUI.RankType.KillRank);
         InGameSummaryPageUI self = SummaryPage(single, State.ShowSelfAnalysis, "SelfAnalysis");
@@ -251,6 +256,33 @@ public static partial class Scenes
         analysis.m_GradeItem = UI<GradeItem>(self, "Grade");
         analysis.m_GradeItem.m_Locked = Label(analysis.m_GradeItem, "Locked").gameObject;
         Rewards(self.transform, out analysis.m_ExpItem, out analysis.m_CoinItem, out analysis.m_LeftRoundTdyItem);
+        // The reward box: its arrival comes first; then the bottom bar's box opens the unlock popup, and opening
+        // the box shows its items.
+        InGameSummaryBoxUI arrival = single.m_BoxPage = UI<InGameSummaryBoxUI>(single, "BoxReward");
+        arrival.m_OnAnimateComplete.AddListener(single.StartShowSummary);
+        arrival.m_ChangeBoxSprite = UI<ChangeBoxSprite>(arrival, "Box");
+        InGameSummaryBottomItem bottom = single.m_BottomItem = UI<InGameSummaryBottomItem>(single, "Bottom");
+        bottom.m_Box = UI<Button>(bottom, "Box");
+        bottom.m_Box.onClick.AddListener(bottom.ShowBoxInfo);
+        bottom.m_BoxSprite = UI<BoxSprite>(bottom.m_Box, "Sprite");
+        BoxUnLockUI unlock = Popup<BoxUnLockUI>(lobby, "BoxUnlock");
+        unlock.m_Box = UI<BoxSprite>(unlock, "Box");
+        unlock.m_OpenRightNow = TextButton(unlock, "UnlockNow", "解锁").gameObject;
+        unlock.m_OpenRightNow.GetComponent<Button>().onClick.AddListener(unlock.UnLockNow);
+        unlock.m_OpenWithDimand = TextButton(unlock, "OpenWithDiamond", "钻石开启").gameObject;
+        unlock.m_OpenWithDimand.GetComponent<Button>().onClick.AddListener(unlock.UnLockWithDiamond);
+        unlock.m_Open = TextButton(unlock, "Open", "开启").gameObject;
+        unlock.m_Open.GetComponent<Button>().onClick.AddListener(unlock.UnLock);
+        bottom.m_BoxUnLockInfoUI = unlock.GetComponent<UIPopup>();
+        BoxOpenUI open = UI<BoxOpenUI>(lobby, "BoxOpen");
+        open.gameObject.AddComponent<UIPage>();
+        open.gameObject.AddComponent<Button>().onClick.AddListener(open.ShowItem);
+        open.m_Item = UI<OpenBoxCardItem>(open, "Card").gameObject;
+        open.m_Icon = UI<Image>(open, "Icon").gameObject;
+        open.m_Frame = UI<Image>(open, "Frame").gameObject;
+        open.m_BoxEffect = new[] { UI<Animator>(open, "Effect").gameObject };
+        open.m_BoxEffect[0].AddComponent<ChangeBoxSprite>();
+        unlock.m_BoxOpenUI = bottom.m_BoxOpenUI = open.GetComponent<UIPage>();
 
         // Team: the teams' length and kill ranks, then the own team's summary and the own rewards.
         InGameSummaryPageUI teamRanks = SummaryPage(teams, State.ShowTeamRank, "TeamRanks");

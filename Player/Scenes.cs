@@ -129,6 +129,8 @@ public static partial class Scenes
             tip.m_FlowerTipText = Child<Text>(Child<Button>(lobby.m_Home, "FlowerTip"), "Text");
             tip.m_FlowerTipContainer = tip.m_FlowerTipText.transform.parent.gameObject;
             AccountPopups(lobby);
+            StoreAndBoxes(lobby, buttons);
+            Social(lobby, buttons);
             // Last: it finds the detail and live-games popups made above.
             LobbyParts(lobby, ui, tip);
         }));

@@ -14,7 +14,7 @@ public class FlowerConfirmUI : MonoBehaviour
 
     void OnEnable()
     {
-        m_Text.text = string.Format(Localization.FlowerConfirmFormat, LocalPlayerDatabase.Settings.flowerCostCoin);
+        m_Text.text = string.Format(Localization.FlowerConfirmFormat, LocalPlayerDatabase.Settings.flowerCostCoin, Localization.Coin);
     }
 
     public void OnConfirmedClicked()

@@ -31,7 +31,7 @@ public class InGameMiniMap : GameNetBehaviour
     public static InGameMiniMap Inst;
     /// <summary>
     /// Holds one "first" marker per team, indexed red, green, yellow, npc in that order; at most
-    /// TeamNum are created, one per sync.
+    /// TeamNum are created.
     /// </summary>
     private List<GameObject> m_TeamTheFristPlayerList = new List<GameObject>();
     private List<GameObject> m_NoFriendMiniList = new List<GameObject>();
@@ -76,9 +76,9 @@ public class InGameMiniMap : GameNetBehaviour
         if (GameRuntimeMP.TeamMode)
         {
             m_MiniMyFriendPlayer.SetActive(false);
-            // Only one team marker is added per sync, so all four exist only after four team-mode
-            // syncs; earlier, m_TeamTheFristPlayerList[1..3] below can index past the end.
-            if (m_TeamTheFristPlayerList.Count < TeamNum)
+            // One "first" marker per team, all made on the first team-mode sync, since
+            // m_TeamTheFristPlayerList[0..3] is indexed below.
+            while (m_TeamTheFristPlayerList.Count < TeamNum)
             {
                 GameObject obj = UnityEngine.Object.Instantiate<GameObject>(m_MiniTheFristPlayer);
                 obj.SetActive(true);

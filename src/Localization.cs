@@ -206,11 +206,8 @@ public class Localization
     public static string StoreItemNeedPiece = "需要{0}个碎片兑换";
     public static string UniversalPiece = "万能碎片";
     public static string HavePiece = "持有:{0}个碎片 需要{1}个碎片";
-    public static string LevelFormat = "升级条件｜星星:{0} 擦肩而过:{1}";
-    /// <summary>
-    /// Takes three arguments; LevelFormat above takes only two.
-    /// </summary>
-    public static string LevelFormat2 = "升级条件｜星星:{0} 擦肩而过:{1}刚起步:{2}";
+    public static string LevelFormat = "Lv {0}";
+    public static string LevelFormat2 = "Lv {0} 奖励";
     public static string GradeSummaryNotePercent = "*距离为角色生命结束时的最远距离";
     public static string GradeSummaryNoteRound = "*局内pk累计{0}轮以上获胜方才能获取\n段位成绩!";
     /// <summary>

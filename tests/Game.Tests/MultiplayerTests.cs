@@ -102,57 +102,6 @@ public class MultiplayerTests : EngineTest
     // Runs frames until the HTTP call made with this success callback has succeeded.
     static void Call(Action<Delegates.VoidCallback> call) { bool done = false; call(() => done = true); RunUntil(() => done); }
 
-    /// <summary>
-    /// The game scene, as a scene file holds it: the driver, the camera, the beans and the slither
-    /// prefabs under an inactive root. The engine wires the rest.
-    /// </summary>
-    static void GameScene()
-    {
-        GameObject prefabs = new GameObject("Prefabs");
-        prefabs.SetActive(false);
-        GameObject cam = new GameObject("Camera");
-        cam.tag = "MainCamera";
-        cam.AddComponent<Camera>();
-        cam.AddComponent<PlayerCamera>();
-        GameObject beans = new GameObject("Beans");
-        beans.AddComponent<MeshFilter>();
-        beans.AddComponent<MeshRenderer>();
-        BeanManager bm = beans.AddComponent<BeanManager>();
-        bm.m_DevouredSpeed = bm.m_DevouredSpeedKill = bm.m_DevouredScale = bm.m_DevouredScaleKill = bm.m_ValueScale = new AnimationCurve(new Keyframe(0, 1), new Keyframe(1, 1));
-        bm.m_RandomCircleRadius = bm.m_RandomCirclePeriod = new AnimationCurve(new Keyframe(0, 0.1f), new Keyframe(1, 1));
-        InGameSceneMP scene = new GameObject("InGameScene").AddComponent<InGameSceneMP>();
-        scene.m_Camera = cam.GetComponent<Camera>();
-        scene.m_WidthToView = new AnimationCurve(new Keyframe(0.5f, 8), new Keyframe(3, 16));
-        scene.m_PlayerPrefab = SlitherPrefab("PlayerSlither", prefabs.transform, true);
-        scene.m_OtherPrefab = SlitherPrefab("OtherSlither", prefabs.transform, false);
-        scene.m_SlitherContainer = new GameObject("Slithers").transform;
-    }
-
-    static Slither SlitherPrefab(string name, Transform parent, bool player)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        SlitherNodeBody body = go.AddComponent<SlitherNodeBody>();
-        body.m_BodyObject = Part("Body", go.transform);
-        body.m_GlowObject = Part("Glow", go.transform);
-        body.m_Head = new GameObject("Head").transform;
-        body.m_Head.SetParent(go.transform, false);
-        new GameObject("Sprite").AddComponent<SpriteRenderer>().transform.SetParent(body.m_Head, false);
-        Slither slither = go.AddComponent<Slither>();
-        if (player)
-            go.AddComponent<PlayerController>();
-        return slither;
-    }
-
-    static GameObject Part(string name, Transform parent)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        go.AddComponent<MeshFilter>();
-        go.AddComponent<MeshRenderer>();
-        return go;
-    }
-
     /// <summary>Logs in as a guest, starts a game over HTTP and logs in to the area server, as EnterMainGame does.</summary>
     HttpResponseStartGame Enter(GamePlayMode mode, uint followID = 0, JoinType join = JoinType.NONE)
     {
@@ -180,8 +129,7 @@ public class MultiplayerTests : EngineTest
         GameRuntimeMP.GameLogin = m_Client.login;
         GameRuntimeMP.WitnessMode = followID != 0 && join == JoinType.JOIN_WITNESS;
         GameRuntimeMP.EnterGameTime = DateTime.Now;
-        Engine.Scenes.Add(new KeyValuePair<string, Action>("MultiPlayerTest", GameScene));
-        Engine.BuildScene(Engine.Scenes.Count - 1, UnityEngine.SceneManagement.LoadSceneMode.Single);
+        Engine.BuildScene(Engine.Scenes.FindIndex(s => s.Key == "MultiPlayer"), UnityEngine.SceneManagement.LoadSceneMode.Single);
         return start;
     }
 
@@ -204,7 +152,7 @@ public class MultiplayerTests : EngineTest
 
         // Ping and pong.
         GameNetManager.Inst.Send(new CmdPing { i = 7 });
-        RunUntil(() => m_Client.pong != null);
+        RunUntil(() => m_Client.pong != null && m_Client.pong.i != 0); // the scene's InGameReport pings with 0
         Assert.Equal(7, m_Client.pong.i);
 
         // The player controller steers with CmdTurn: the head turns to the way it is told, then to the

@@ -82,7 +82,7 @@ public class VoiceTests : EngineTest
         GameRuntimeMP.GameLogin = m_A.Login;
         GameRuntimeMP.WitnessMode = true;
         GameRuntimeMP.EnterGameTime = DateTime.Now;
-        Scene(GameScene);
+        Engine.BuildScene(Engine.Scenes.FindIndex(s => s.Key == "MultiPlayer"), LoadSceneMode.Additive);
         RunUntil(() => InGameSceneMP.Inst.PlayerID == m_IdB);
     }
 
@@ -154,54 +154,6 @@ public class VoiceTests : EngineTest
         peer.Net.Connect(start.areaIP.ip, start.areaIP.port);
         RunUntil(() => peer.Init != null);
         return peer;
-    }
-
-    /// <summary>The game scene as a scene file holds it; the slither prefabs sit under an inactive root.</summary>
-    static void GameScene()
-    {
-        GameObject prefabs = new GameObject("Prefabs");
-        prefabs.SetActive(false);
-        Camera cam = new GameObject("Camera").AddComponent<Camera>();
-        cam.gameObject.AddComponent<PlayerCamera>();
-        GameObject beans = new GameObject("Beans");
-        beans.AddComponent<MeshFilter>();
-        beans.AddComponent<MeshRenderer>();
-        BeanManager bm = beans.AddComponent<BeanManager>();
-        bm.m_DevouredSpeed = bm.m_DevouredSpeedKill = bm.m_DevouredScale = bm.m_DevouredScaleKill = bm.m_ValueScale = new AnimationCurve(new Keyframe(0, 1), new Keyframe(1, 1));
-        bm.m_RandomCircleRadius = bm.m_RandomCirclePeriod = new AnimationCurve(new Keyframe(0, 0.1f), new Keyframe(1, 1));
-        InGameSceneMP scene = new GameObject("InGameScene").AddComponent<InGameSceneMP>();
-        scene.m_Camera = cam;
-        scene.m_WidthToView = new AnimationCurve(new Keyframe(0.5f, 8), new Keyframe(3, 20));
-        scene.m_PlayerPrefab = SlitherPrefab("PlayerSlither", prefabs.transform, true);
-        scene.m_OtherPrefab = SlitherPrefab("OtherSlither", prefabs.transform, false);
-        scene.m_SlitherContainer = new GameObject("Slithers").transform;
-        scene.OnGameEnd = new UnityEngine.Events.UnityEvent();
-        new GameObject("InGameUI").AddComponent<InGameUI>();
-    }
-
-    static Slither SlitherPrefab(string name, Transform parent, bool player)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        SlitherNodeBody body = go.AddComponent<SlitherNodeBody>();
-        body.m_BodyObject = Part("Body", go.transform);
-        body.m_GlowObject = Part("Glow", go.transform);
-        body.m_Head = new GameObject("Head").transform;
-        body.m_Head.SetParent(go.transform, false);
-        new GameObject("Sprite").AddComponent<SpriteRenderer>().transform.SetParent(body.m_Head, false);
-        Slither slither = go.AddComponent<Slither>();
-        if (player)
-            go.AddComponent<PlayerController>();
-        return slither;
-    }
-
-    static GameObject Part(string name, Transform parent)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        go.AddComponent<MeshFilter>();
-        go.AddComponent<MeshRenderer>();
-        return go;
     }
 
     /// <summary>Makes a scene's objects under the given client's manager, so that they listen to it.</summary>
