@@ -3,6 +3,7 @@
 // game-over summary pages of the three play modes, opened by InGameOverEntry when the game ends.
 using GameMessages;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 using State = InGameSummaryUI.State;
 
@@ -19,6 +20,13 @@ public static partial class Scenes
         enter.m_GameScene = "MultiPlayer";
         enter.m_InfiniteScene = "Infinite";
         enter.m_Black = Popup<UITweenAlpha>(lobby, "Black").GetComponent<UIPopup>();
+        // A button with its label, wired as a scene wires it.
+        Button Press(Component parent, string name, string text, UnityAction onClick)
+        {
+            Button b = TextButton(parent, name, text);
+            b.onClick.AddListener(onClick);
+            return b;
+        }
         FlowerConfirmUI confirm = Popup<FlowerConfirmUI>(lobby, "FlowerConfirm");
         Wire(confirm, "Confirm", confirm.OnConfirmedClicked);
         Wire(confirm, "Cancel", confirm.GetComponent<UIPopup>().GoBack);
@@ -51,7 +59,7 @@ public static partial class Scenes
         SettingUI setting = Popup<SettingUI>(lobby, "Setting");
         Wire(hud, "Settings", () => lobby.Popup(setting.GetComponent<UIPopup>()));
         Wire(setting, "Close", setting.GetComponent<UIPopup>().GoBack);
-        UIToggleButton Switch(string n, UnityEngine.Events.UnityAction onChange)
+        UIToggleButton Switch(string n, UnityAction onChange)
         {
             UIToggleButton t = UI<UIToggleButton>(setting, n);
             t.onButtonClicked.AddListener(onChange);
@@ -70,10 +78,8 @@ public static partial class Scenes
         witness.m_MyWitnessText = Label(witness, "My");
         Transform ctrl = UI<RectTransform>(witness, "Ctrl");
         witness.m_CtrlUI = ctrl.gameObject;
-        TextButton(ctrl, "Quit", "退出").onClick.AddListener(witness.OnClickQuitGame);
-        Button join = TextButton(ctrl, "Join", "加入游戏");
-        join.onClick.AddListener(witness.OnClickJoinGame);
-        witness.m_JoinGameButton = join.gameObject;
+        Press(ctrl, "Quit", "退出", witness.OnClickQuitGame);
+        witness.m_JoinGameButton = Press(ctrl, "Join", "加入游戏", witness.OnClickJoinGame).gameObject;
         InGameAutoSwitchButton auto = UI<InGameAutoSwitchButton>(ctrl, "AutoSwitch");
         auto.m_TextOn = Label(auto, "On", "自动切换 开").gameObject;
         auto.m_TextOff = Label(auto, "Off", "自动切换 关").gameObject;
@@ -81,8 +87,7 @@ public static partial class Scenes
         InGameSwitchItem switchItem = UI<InGameSwitchItem>(team, "Item");
         switchItem.m_Name = Label(switchItem, "Name");
         team.m_SwitchItemPrefab = switchItem.gameObject;
-        team.m_ClickToClosePanel = UI<Button>(team, "ClickToClose").gameObject;
-        team.m_ClickToClosePanel.GetComponent<Button>().onClick.AddListener(team.OnHideSwitchPanel);
+        team.m_ClickToClosePanel = Wire(team, "ClickToClose", team.OnHideSwitchPanel).gameObject;
         team.m_SwitchPanelBtn = TextButton(team, "Switch", "切换").gameObject;
         team.m_SwitchPanel = UI<UITabPage>(team, "Panel");
         team.m_WitnessNameText = Label(team, "WitnessName");
@@ -97,8 +102,7 @@ public static partial class Scenes
         RectTransform panel = UI<RectTransform>(hud, "WitnessPanel");
         panel.gameObject.AddComponent<InGameActiveStatus>().m_WitnessPanel = true;
         InGameWordsPanel words = UI<InGameWordsPanel>(panel, "Words");
-        words.m_ClickPanel = UI<Button>(panel, "ClickPanel").gameObject;
-        words.m_ClickPanel.GetComponent<Button>().onClick.AddListener(words.HideSelf);
+        words.m_ClickPanel = Wire(panel, "ClickPanel", words.HideSelf).gameObject;
         words.m_ClickPanel.transform.SetAsFirstSibling();
         InGameWordsItem wordItem = UI<InGameWordsItem>(words, "Item");
         Label(wordItem, "Text");
@@ -117,8 +121,7 @@ public static partial class Scenes
         voice.m_RecordStateItem = UI<UIStateItem>(voice, "RecordState");
         voice.m_RecordStateItem.m_Items.Add(Label(voice.m_RecordStateItem, "Active", "可录音").gameObject);
         voice.m_RecordStateItem.m_Items.Add(Label(voice.m_RecordStateItem, "Inactive", "占用中").gameObject);
-        voice.m_StartRecordGO = TextButton(voice, "Record", "语音").gameObject;
-        voice.m_StartRecordGO.GetComponent<Button>().onClick.AddListener(voice.OnClickStartRecord);
+        voice.m_StartRecordGO = Press(voice, "Record", "语音", voice.OnClickStartRecord).gameObject;
         voice.m_CountDownGO = Node(voice, "CountDown").gameObject;
         voice.m_CountDown = Label(voice.m_CountDownGO.transform, "Text");
         Transform play = Node(voice, "Play");
@@ -126,11 +129,8 @@ public static partial class Scenes
         voice.m_SpokesManName = Label(play, "Name");
         voice.m_FollowStatus = UI<FollowStateItem>(play, "Follow");
         voice.m_BanStateitem = UI<UIStateItem>(play, "BanState");
-        Button ban = TextButton(voice.m_BanStateitem, "Ban", "屏蔽"), unban = TextButton(voice.m_BanStateitem, "UnBan", "取消屏蔽");
-        ban.onClick.AddListener(voice.OnClickBan);
-        unban.onClick.AddListener(voice.OnClickUnBan);
-        voice.m_BanStateitem.m_Items.Add(ban.gameObject);
-        voice.m_BanStateitem.m_Items.Add(unban.gameObject);
+        voice.m_BanStateitem.m_Items.Add(Press(voice.m_BanStateitem, "Ban", "屏蔽", voice.OnClickBan).gameObject);
+        voice.m_BanStateitem.m_Items.Add(Press(voice.m_BanStateitem, "UnBan", "取消屏蔽", voice.OnClickUnBan).gameObject);
         voice.m_Volume = UI<InGameVolume>(voice, "Volume");
         for (int i = 0; i < 5; i++) voice.m_Volume.m_GoList.Add(UI<Image>(voice.m_Volume, "Bar" + i).gameObject);
         voice.m_CoinCost = Label(voice, "CoinCost").gameObject;
@@ -156,15 +156,12 @@ public static partial class Scenes
             s.m_EndState = end;
             if (start != end)
             {
-                s.m_LeftButton = TextButton(s, "Left", "<");
+                s.m_LeftButton = Press(s, "Left", "<", s.OnGoBack);
                 s.m_LeftButton.gameObject.AddComponent<Image>();
-                s.m_LeftButton.onClick.AddListener(s.OnGoBack);
-                s.m_RightButton = TextButton(s, "Right", ">");
-                s.m_RightButton.onClick.AddListener(s.OnGoFoward);
-                s.m_AnyPlaceButton = UI<Button>(s, "AnyPlace");
-                s.m_AnyPlaceButton.onClick.AddListener(s.OnGoFoward);
+                s.m_RightButton = Press(s, "Right", ">", s.OnGoFoward);
+                s.m_AnyPlaceButton = Wire(s, "AnyPlace", s.OnGoFoward);
             }
-            TextButton(s, "Back", "返回大厅").onClick.AddListener(s.BackToLobdy);
+            Press(s, "Back", "返回大厅", s.BackToLobdy);
             s.m_Pages = new InGameSummaryPageUI[end - start + 1];
             return s;
         }
@@ -175,8 +172,7 @@ public static partial class Scenes
         {
             InGameSummaryPageUI p = UI<InGameSummaryPageUI>(s, name);
             s.m_Pages[state - s.m_StartState] = p;
-            Button c = TextButton(p, "Continue", "继续");
-            c.onClick.AddListener(s.OnContinue);
+            Button c = Press(p, "Continue", "继续", s.OnContinue);
             p.m_CountDown = c.gameObject.AddComponent<InGameCountdownUI>();
             p.m_CountDown.m_CountdownText = Label(c, "Countdown");
             p.m_CountDown.m_OnComplete.AddListener(state == s.m_EndState ? s.OnContinue : s.OnGoFoward);
@@ -262,17 +258,13 @@ public static partial class Scenes
         arrival.m_OnAnimateComplete.AddListener(single.StartShowSummary);
         arrival.m_ChangeBoxSprite = UI<ChangeBoxSprite>(arrival, "Box");
         InGameSummaryBottomItem bottom = single.m_BottomItem = UI<InGameSummaryBottomItem>(single, "Bottom");
-        bottom.m_Box = UI<Button>(bottom, "Box");
-        bottom.m_Box.onClick.AddListener(bottom.ShowBoxInfo);
+        bottom.m_Box = Wire(bottom, "Box", bottom.ShowBoxInfo);
         bottom.m_BoxSprite = UI<BoxSprite>(bottom.m_Box, "Sprite");
         BoxUnLockUI unlock = Popup<BoxUnLockUI>(lobby, "BoxUnlock");
         unlock.m_Box = UI<BoxSprite>(unlock, "Box");
-        unlock.m_OpenRightNow = TextButton(unlock, "UnlockNow", "解锁").gameObject;
-        unlock.m_OpenRightNow.GetComponent<Button>().onClick.AddListener(unlock.UnLockNow);
-        unlock.m_OpenWithDimand = TextButton(unlock, "OpenWithDiamond", "钻石开启").gameObject;
-        unlock.m_OpenWithDimand.GetComponent<Button>().onClick.AddListener(unlock.UnLockWithDiamond);
-        unlock.m_Open = TextButton(unlock, "Open", "开启").gameObject;
-        unlock.m_Open.GetComponent<Button>().onClick.AddListener(unlock.UnLock);
+        unlock.m_OpenRightNow = Press(unlock, "UnlockNow", "解锁", unlock.UnLockNow).gameObject;
+        unlock.m_OpenWithDimand = Press(unlock, "OpenWithDiamond", "钻石开启", unlock.UnLockWithDiamond).gameObject;
+        unlock.m_Open = Press(unlock, "Open", "开启", unlock.UnLock).gameObject;
         bottom.m_BoxUnLockInfoUI = unlock.GetComponent<UIPopup>();
         BoxOpenUI open = UI<BoxOpenUI>(lobby, "BoxOpen");
         open.gameObject.AddComponent<UIPage>();

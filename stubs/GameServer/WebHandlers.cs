@@ -133,14 +133,17 @@ namespace GameServer
             }, p.roleID);
         }
 
+        // The GAME_UNLOCK_LEVEL setting puts every screen's unlock level at that level (1 opens them all to a new player).
+        static int Unlock(int level) { int l; return int.TryParse(Environment.GetEnvironmentVariable("GAME_UNLOCK_LEVEL"), out l) ? l : level; }
+
         HttpResponseSettings Settings(HttpRequestSettings r, Player p)
         {
             return new HttpResponseSettings
             {
                 showDebugInfo = false, flowerCostCoin = 10, flowerContinueInterval = 3, wordsCostCoin = 10,
-                enableSharing = false, enableExchange = true, enableInGameReport = true, voiceChatCostCoin = 0,
-                redPointAccountGradeLimit = 1, gradeUnlockLevel = 3, witnessUnlockLevel = 2, inviteUnlockLevel = 2,
-                matchUnlockLevel = 5, carnivalUnlockLevel = 3, noCrashReportSecsLimit = 60, queryWitnessInterval = 10,
+                enableSharing = false, enableExchange = true, enableInGameReport = true, voiceChatCostCoin = 10,
+                redPointAccountGradeLimit = 1, gradeUnlockLevel = Unlock(3), witnessUnlockLevel = Unlock(2), inviteUnlockLevel = Unlock(2),
+                matchUnlockLevel = Unlock(5), carnivalUnlockLevel = Unlock(3), noCrashReportSecsLimit = 60, queryWitnessInterval = 10,
                 areaIPs = new[] { m_Area.AreaIP(null) }, // the area server (WebGame.cs)
                 shareInfo = new ShareInfo { shareURL = "", iconURL = "", shareTitle = "", shareDesc = "" },
             };
