@@ -97,7 +97,7 @@ namespace GameServer
         public bool Plays(uint roleID)
         {
             Member m;
-            return Members.TryGetValue(roleID, out m) && !m.Witness;
+            return Members.TryGetValue(roleID, out m) && !m.Witness && m.Conn != null; // a player who left is no longer in the room
         }
 
         public RpcSceneInitialize SceneInitialize()
