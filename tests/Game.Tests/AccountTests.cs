@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using GameMessages;
 using GameServer;
@@ -14,23 +12,17 @@ using PlatformID = GameMessages.PlatformID;
 /// Accounts through src's LocalPlayerDatabase against the stand-in web server started in this process: binding a guest,
 /// password, phone and auto login, name and password changes, and the refusals with the Error table's messages.
 /// </summary>
-public class AccountTests : EngineTest
+public class AccountTests : ServerTest
 {
     const string Phone = "13800138000";
-    AreaServer m_Area;
-    WebServer m_Web;
     UITipsBox m_Tips;
     TextWriter m_Log = WebServer.Log;
     StringWriter m_Sms = new StringWriter();
 
     public AccountTests()
     {
-        int port = FreePort();
-        m_Area = new AreaServer(port + 1).Start();
-        m_Web = WebServer.Start(port);
         WebServer.Log = m_Sms; // the codes the server texts show in its log
-        GameMessageRoute.Inst = null; // of an earlier test's server
-        new GameObject("GameHttpManager").AddComponent<GameHttpManager>().URL = "http://127.0.0.1:" + port + "/route";
+        AddGameHttpManager();
         // A lobby, where a refusal shows as a tip, and the settings with the tables they load.
         GameObject lobby = new GameObject("Lobby");
         lobby.AddComponent<UITweenManager>();
@@ -53,27 +45,8 @@ public class AccountTests : EngineTest
     public override void Dispose()
     {
         WebServer.Log = m_Log;
-        m_Web.Stop();
-        m_Area.Stop();
         base.Dispose();
     }
-
-    // A web port with the area ports above it free too.
-    static int FreePort()
-    {
-        for (int port = 20000 + new System.Random().Next(20000); ; port += 3)
-        {
-            try
-            {
-                foreach (int p in new[] { port, port + 1 }) { TcpListener l = new TcpListener(IPAddress.Loopback, p); l.Start(); l.Stop(); }
-                new UdpClient(new IPEndPoint(IPAddress.Loopback, port + 2)).Close();
-                return port;
-            }
-            catch (SocketException) { }
-        }
-    }
-
-    static void Call(Action<Delegates.VoidCallback> call) { bool done = false; call(() => done = true); RunUntil(() => done); }
 
     string LastTip() { return m_Tips.transform.GetChild(m_Tips.transform.childCount - 1).GetComponent<Text>().text; }
 

@@ -1,9 +1,5 @@
-using System;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using GameMessages;
-using GameServer;
 using UnityEngine;
 using Xunit;
 
@@ -11,47 +7,15 @@ using Xunit;
 /// The lobby's wheel, exchange codes and settings through src's classes (LocalPlayerDatabase, GameHttpManager,
 /// GameSettings), against the stand-in web server started in this process.
 /// </summary>
-public class LobbyTests : EngineTest
+public class LobbyTests : ServerTest
 {
-    AreaServer m_Area;
-    WebServer m_Web;
-
     public LobbyTests()
     {
-        int port = FreePorts();
-        m_Area = new AreaServer(port + 1).Start();
-        m_Web = WebServer.Start(port);
-        GameMessageRoute.Inst = null; // the route table of an earlier test's server
-        new GameObject("GameHttpManager").AddComponent<GameHttpManager>().URL = "http://127.0.0.1:" + port + "/route";
+        AddGameHttpManager();
         CSVReader.LoadCSVTable(Resources.Load<TextAsset>("Tables/Error").text, out LocalResources.ErrorTable, 0);
         CSVReader.LoadCSVTable(Resources.Load<TextAsset>("Tables/DropItem").text, out LocalResources.DropItemTable, 0);
         CSVReader.LoadCSVTable(Resources.Load<TextAsset>("Tables/Lottery").text, out LocalResources.LotteryTable, 0);
     }
-
-    public override void Dispose()
-    {
-        m_Web.Stop();
-        m_Area.Stop();
-        base.Dispose();
-    }
-
-    // A web port with the two ports above it free too (area TCP and UDP).
-    static int FreePorts()
-    {
-        for (int port = 20000 + new System.Random().Next(20000); ; port += 3)
-        {
-            try
-            {
-                foreach (int p in new[] { port, port + 1 }) { TcpListener l = new TcpListener(IPAddress.Loopback, p); l.Start(); l.Stop(); }
-                new UdpClient(new IPEndPoint(IPAddress.Loopback, port + 2)).Close();
-                return port;
-            }
-            catch (SocketException) { }
-        }
-    }
-
-    // Runs frames until the HTTP call made with this success callback has succeeded.
-    static void Call(Action<Delegates.VoidCallback> call) { bool done = false; call(() => done = true); RunUntil(() => done); }
 
     static void RefreshAssets() { Call(ok => LocalPlayerDatabase.RefreshAssetsInfo().onSuccess = ok); }
 

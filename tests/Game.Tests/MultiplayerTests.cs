@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
 using LightNet;
 using GameMessages;
 using GameServer;
@@ -14,7 +13,7 @@ using Xunit;
 /// A short room played through src's classes (GameHttpManager, GameNetManager, InGameSceneMP) against
 /// the stand-in web and area servers started in this process.
 /// </summary>
-public class MultiplayerTests : EngineTest
+public class MultiplayerTests : ServerTest
 {
     /// <summary>Does the login part of EnterMainGame and records what the scene's listeners get.</summary>
     class Client : GameNetBehaviour
@@ -45,18 +44,12 @@ public class MultiplayerTests : EngineTest
         public SlitherHeadInfo Mine { get { return head == null ? null : head.slithers.FirstOrDefault(s => s.id == InGameScene.Inst.PlayerID); } }
     }
 
-    AreaServer m_Area;
-    WebServer m_Web;
     Client m_Client;
 
     public MultiplayerTests()
     {
-        int port = FreePorts();
         AreaServer.RoomSeconds = 25;
-        m_Area = new AreaServer(port + 1).Start();
-        m_Web = WebServer.Start(port);
-        GameMessageRoute.Inst = null; // the route table of an earlier test's web server
-        new GameObject("GameHttpManager").AddComponent<GameHttpManager>().URL = "http://127.0.0.1:" + port + "/route";
+        AddGameHttpManager();
         new GameObject("GameNetManager").AddComponent<GameNetManager>();
         m_Client = new GameObject("Client").AddComponent<Client>();
         // GameSettings with its tables, as the Loading scene has it.
@@ -75,32 +68,7 @@ public class MultiplayerTests : EngineTest
         PlayerController.OnPlayerRespawn = null;
     }
 
-    public override void Dispose()
-    {
-        m_Web.Stop();
-        m_Area.Stop();
-        base.Dispose();
-    }
-
     static DynamicTextAsset Table(string name) { return new DynamicTextAsset { name = name }; }
-
-    // A web port with the two ports above it free too (area TCP and UDP).
-    static int FreePorts()
-    {
-        for (int port = 20000 + new System.Random().Next(20000); ; port += 3)
-        {
-            try
-            {
-                foreach (int p in new[] { port, port + 1 }) { TcpListener l = new TcpListener(IPAddress.Loopback, p); l.Start(); l.Stop(); }
-                new UdpClient(new IPEndPoint(IPAddress.Loopback, port + 2)).Close();
-                return port;
-            }
-            catch (SocketException) { }
-        }
-    }
-
-    // Runs frames until the HTTP call made with this success callback has succeeded.
-    static void Call(Action<Delegates.VoidCallback> call) { bool done = false; call(() => done = true); RunUntil(() => done); }
 
     /// <summary>Logs in as a guest, starts a game over HTTP and logs in to the area server, as EnterMainGame does.</summary>
     HttpResponseStartGame Enter(GamePlayMode mode, uint followID = 0, JoinType join = JoinType.NONE)

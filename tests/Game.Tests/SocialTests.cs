@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using GameMessages;
-using GameServer;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -16,34 +13,18 @@ using Xunit;
 /// Follows, friends, flowers and ranks through src's classes (LocalPlayerDatabase and the lobby's
 /// social screens) against the stand-in web server started in this process, with two guests.
 /// </summary>
-public class SocialTests : EngineTest
+public class SocialTests : ServerTest
 {
-    AreaServer m_Area;
-    WebServer m_Web;
     UIPopup m_Detail;
     uint m_A, m_B;
 
     public SocialTests()
     {
-        int port;
-        for (port = 20000 + new System.Random().Next(20000); ; port += 3)
-        {
-            try
-            {
-                foreach (int p in new[] { port, port + 1 }) { TcpListener l = new TcpListener(IPAddress.Loopback, p); l.Start(); l.Stop(); }
-                new UdpClient(new IPEndPoint(IPAddress.Loopback, port + 2)).Close();
-                break;
-            }
-            catch (SocketException) { }
-        }
-        m_Area = new AreaServer(port + 1).Start();
-        m_Web = WebServer.Start(port);
-        GameMessageRoute.Inst = null; // an earlier test's server had other URLs
         PlayerPrefs.SetInt("FlowerAutoConfirm", 1);
         // The lobby with its tips and the player detail popup; the scene wiring fills the rest.
         Scene(() =>
         {
-            new GameObject("GameHttpManager").AddComponent<GameHttpManager>().URL = "http://127.0.0.1:" + port + "/route";
+            AddGameHttpManager();
             UILobby lobby = new GameObject("Lobby").AddComponent<UILobby>();
             lobby.m_PopupContainer = Child<RectTransform>(lobby.transform, "Popups");
             UITipsBox tips = lobby.m_TipsBox = Child<UITipsBox>(lobby.transform, "Tips");
@@ -60,13 +41,6 @@ public class SocialTests : EngineTest
         });
         m_B = Login("second-guest");
         m_A = Login(null);
-    }
-
-    public override void Dispose()
-    {
-        m_Web.Stop();
-        m_Area.Stop();
-        base.Dispose();
     }
 
     static void Scene(Action objects)
@@ -107,16 +81,6 @@ public class SocialTests : EngineTest
         ui.m_ItemTemplate = Child<FlowerRankItem>(ui.transform, "Item");
         ui.m_ItemTemplate.m_PlayerDetailUI = m_Detail;
         return ui;
-    }
-
-    // Runs frames until the HTTP call made with this success callback has succeeded.
-    static void Call(Action<Delegates.VoidCallback> call) { bool done = false; call(() => done = true); RunUntil(() => done); }
-
-    static R Send<R>(HttpRequestBase<R> request) where R : HttpResponseBase, new()
-    {
-        R response = null;
-        Call(ok => GameHttpManager.Inst.Send<R>(request, r => response = r, ok));
-        return response;
     }
 
     /// <summary>Logs in as a guest: this device's, or another device's through the same login sequence.</summary>

@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using GameMessages;
 using GameServer;
@@ -13,22 +11,13 @@ using Xunit;
 /// <summary>Intro → Loading → guest login → guide or lobby, against the web server started in-process.</summary>
 public class StartChainTests : EngineTest
 {
-    static int FreePort()
-    {
-        TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-        l.Start();
-        int port = ((IPEndPoint)l.LocalEndpoint).Port;
-        l.Stop();
-        return port;
-    }
-
     // Each test has its own server on a free port (and the area server the web server starts, if not started
     // yet); the route table and guide flags of an earlier server are forgotten.
     static int UseNewServerPort()
     {
-        int port = FreePort();
+        int port = ServerTest.FreePorts();
         Environment.SetEnvironmentVariable("GAME_SERVER", "127.0.0.1:" + port);
-        Environment.SetEnvironmentVariable("GAME_AREA_PORT", FreePort().ToString());
+        Environment.SetEnvironmentVariable("GAME_AREA_PORT", (port + 1).ToString());
         GameMessageRoute.Inst = null;
         typeof(LocalPlayerDatabase).GetField("m_GuideValues", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         return port;

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using GameMessages;
 using GameServer;
 using UnityEngine;
@@ -13,19 +11,13 @@ using Xunit;
 /// The store and the boxes through src's LocalPlayerDatabase and GameHttpManager, against the stand-in web server
 /// started in this process.
 /// </summary>
-public class StoreTests : EngineTest
+public class StoreTests : ServerTest
 {
-    AreaServer m_Area;
-    WebServer m_Web;
     UITipsBox m_Tips;
 
     public StoreTests()
     {
-        int port = FreePort();
-        m_Area = new AreaServer(port + 1).Start();
-        m_Web = WebServer.Start(port);
-        GameMessageRoute.Inst = null; // of an earlier test's server
-        new GameObject("GameHttpManager").AddComponent<GameHttpManager>().URL = "http://127.0.0.1:" + port + "/route";
+        AddGameHttpManager();
         // A lobby, where a refusal shows as a tip.
         GameObject lobby = new GameObject("Lobby");
         lobby.AddComponent<UITweenManager>();
@@ -41,46 +33,6 @@ public class StoreTests : EngineTest
         LocalPlayerDatabase.SkinStoreInfo = null;
         Call(ok => LocalPlayerDatabase.TouristLogin(ok));
         Call(ok => LocalPlayerDatabase.RefreshStore(ok));
-    }
-
-    public override void Dispose()
-    {
-        m_Web.Stop();
-        m_Area.Stop();
-        base.Dispose();
-    }
-
-    // A web port with the area ports above it free too.
-    static int FreePort()
-    {
-        for (int port = 20000 + new System.Random().Next(20000); ; port += 3)
-        {
-            try
-            {
-                foreach (int p in new[] { port, port + 1 }) { TcpListener l = new TcpListener(IPAddress.Loopback, p); l.Start(); l.Stop(); }
-                new UdpClient(new IPEndPoint(IPAddress.Loopback, port + 2)).Close();
-                return port;
-            }
-            catch (SocketException) { }
-        }
-    }
-
-    static void Call(Action<Delegates.VoidCallback> call) { bool done = false; call(() => done = true); RunUntil(() => done); }
-
-    // Runs frames until the call made with these callbacks has been answered; true when it succeeded.
-    static bool Try(Func<Delegates.VoidCallback, HttpAsyncCallback> call)
-    {
-        bool? ok = null;
-        call(() => ok = true).onFailure = () => ok = false;
-        RunUntil(() => ok != null);
-        return ok.Value;
-    }
-
-    static R Send<R>(HttpRequestBase<R> request) where R : HttpResponseBase, new()
-    {
-        R response = null;
-        Assert.True(Try(ok => GameHttpManager.Inst.Send<R>(request, r => response = r, ok)));
-        return response;
     }
 
     void AssertTip(int error) { Assert.Contains(m_Tips.GetComponentsInChildren<Text>(), t => t.text.Contains(LocalResources.ErrorTable.Get(error).Error)); }

@@ -2,11 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using GameMessages;
-using GameServer;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -18,7 +15,7 @@ using Xunit;
 /// (InGameSceneMP) is A's. Words, flowers and a voice message go from one to the other through src's
 /// classes.
 /// </summary>
-public class VoiceTests : EngineTest
+public class VoiceTests : ServerTest
 {
     /// <summary>One client's login to the area server, on the manager it was made under.</summary>
     class Peer : GameNetBehaviour
@@ -38,17 +35,11 @@ public class VoiceTests : EngineTest
         public override void OnRpcKiller(RpcKiller msg) { Killed++; }
     }
 
-    AreaServer m_Area;
-    WebServer m_Web;
     Peer m_A, m_B;
     uint m_IdA, m_IdB;
 
     public VoiceTests()
     {
-        int port = FreePorts();
-        m_Area = new AreaServer(port + 1).Start();
-        m_Web = WebServer.Start(port);
-        GameMessageRoute.Inst = null; // an earlier test's server had other URLs
         CSVReader.LoadCSVTable(Resources.Load<TextAsset>("Tables/BulletScreen").text, out LocalResources.BulletScreenTable, 0);
         CSVReader.LoadCSVTable(Resources.Load<TextAsset>("Tables/Skin").text, out LocalResources.SkinTable, 1);
         PlayerController.OnPlayerDead = null;
@@ -61,7 +52,7 @@ public class VoiceTests : EngineTest
         settings.SetActive(true);
         Scene(() =>
         {
-            new GameObject("GameHttpManager").AddComponent<GameHttpManager>().URL = "http://127.0.0.1:" + port + "/route";
+            AddGameHttpManager();
             UILobby lobby = new GameObject("Lobby").AddComponent<UILobby>();
             lobby.m_PopupContainer = Child<RectTransform>(lobby, "Popups");
             lobby.m_TipsBox = Child<UITipsBox>(lobby, "Tips");
@@ -88,29 +79,10 @@ public class VoiceTests : EngineTest
 
     public override void Dispose()
     {
-        m_Web.Stop();
-        m_Area.Stop();
         Environment.SetEnvironmentVariable("GAME_MIC_WAV", null);
         GameRuntimeMP.WitnessMode = false;
         base.Dispose();
     }
-
-    // A web port with the two ports above it free too (area TCP and UDP).
-    static int FreePorts()
-    {
-        for (int port = 20000 + new System.Random().Next(20000); ; port += 3)
-        {
-            try
-            {
-                foreach (int p in new[] { port, port + 1 }) { TcpListener l = new TcpListener(IPAddress.Loopback, p); l.Start(); l.Stop(); }
-                new UdpClient(new IPEndPoint(IPAddress.Loopback, port + 2)).Close();
-                return port;
-            }
-            catch (SocketException) { }
-        }
-    }
-
-    static void Call(Action<Delegates.VoidCallback> call) { bool done = false; call(() => done = true); RunUntil(() => done); }
 
     static void Scene(Action objects)
     {
