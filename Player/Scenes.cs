@@ -60,7 +60,7 @@ public static partial class Scenes
         RemoteIPRegionManager.s_queryCmd = Server + "/ipinfo?ip=";
         Engine.Scenes.Add(new("Intro", () =>
         {
-            Add<IntroUI>("IntroUI");
+            Add<IntroUI>("IntroUI").m_ShowTime = 3f;
         }));
         Engine.Scenes.Add(new("Loading", () =>
         {
