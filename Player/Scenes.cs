@@ -54,6 +54,17 @@ public static partial class Scenes
 
     static DynamicTextAsset Table(string name) { return new DynamicTextAsset { name = name }; }
 
+    /// <summary>GameSettings' values as the Loading scene sets them: its sizes and its 17 tables.</summary>
+    public static void SetSettings(GameSettings s)
+    {
+        s.m_SkinTexSize = s.m_GlowTexSize = 2048;
+        s.m_SkinTable = Table("Skin"); s.m_RandomNameTable = Table("RandomName"); s.m_ErrorTable = Table("Error");
+        s.m_GradeTable = Table("Grade"); s.m_GradeMappingTable = Table("GradeMapping"); s.m_LocalizationTable = Table("Localization");
+        s.m_RegionMap = Table("RegionMap"); s.m_BulletScreenTable = Table("BulletScreen"); s.m_SensitiveWords = Table("SensitiveWords");
+        s.m_GuideTable = Table("Guide"); s.m_BoxTable = Table("Box"); s.m_DropItemTable = Table("DropItem"); s.m_MedalTable = Table("Medal");
+        s.m_LotteryTable = Table("Lottery"); s.m_StoreTable = Table("Store"); s.m_AISkinTable = Table("AISkin"); s.m_ShareTipsTable = Table("ShareTips");
+    }
+
     public static void Register()
     {
         Engine.Scenes.Clear();
@@ -75,13 +86,7 @@ public static partial class Scenes
             loading.m_LoadingSlither = Child<LoadingSlither>(loading, "LoadingSlither");
             loading.m_LoadingSlither.gameObject.AddComponent<MeshRenderer>();
             Lobby("UILobby");
-            GameSettings s = Add<GameSettings>("GameSettings");
-            s.m_SkinTexSize = s.m_GlowTexSize = 2048;
-            s.m_SkinTable = Table("Skin"); s.m_RandomNameTable = Table("RandomName"); s.m_ErrorTable = Table("Error");
-            s.m_GradeTable = Table("Grade"); s.m_GradeMappingTable = Table("GradeMapping"); s.m_LocalizationTable = Table("Localization");
-            s.m_RegionMap = Table("RegionMap"); s.m_BulletScreenTable = Table("BulletScreen"); s.m_SensitiveWords = Table("SensitiveWords");
-            s.m_GuideTable = Table("Guide"); s.m_BoxTable = Table("Box"); s.m_DropItemTable = Table("DropItem"); s.m_MedalTable = Table("Medal");
-            s.m_LotteryTable = Table("Lottery"); s.m_StoreTable = Table("Store"); s.m_AISkinTable = Table("AISkin"); s.m_ShareTipsTable = Table("ShareTips");
+            SetSettings(Add<GameSettings>("GameSettings"));
             Add<GameHttpManager>("GameHttpManager").m_ReloginScene = "Loading";
             Add<GameNetManager>("GameNetManager");
             Add<StatisticsReport>("StatisticsReport");

@@ -1,4 +1,3 @@
-using System.Reflection;
 using GameMessages;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -19,10 +18,7 @@ public class InfiniteTests : EngineTest
         GameObject settings = new GameObject("GameSettings");
         settings.SetActive(false);
         GameSettings s = settings.AddComponent<GameSettings>();
-        s.m_SkinTexSize = s.m_GlowTexSize = 2048;
-        foreach (FieldInfo f in typeof(GameSettings).GetFields())
-            if (f.FieldType == typeof(DynamicTextAsset))
-                f.SetValue(s, new DynamicTextAsset { name = f.Name.Substring(2).Replace("Table", "") });
+        Scenes.SetSettings(s);
         settings.SetActive(true);
         s.ReLoadLocalResources();
         new GameObject("GameNetManager").AddComponent<GameNetManager>();

@@ -56,19 +56,12 @@ public class MultiplayerTests : ServerTest
         GameObject go = new GameObject("GameSettings");
         go.SetActive(false);
         GameSettings s = go.AddComponent<GameSettings>();
-        s.m_SkinTexSize = s.m_GlowTexSize = 2048;
-        s.m_SkinTable = Table("Skin"); s.m_RandomNameTable = Table("RandomName"); s.m_ErrorTable = Table("Error");
-        s.m_GradeTable = Table("Grade"); s.m_GradeMappingTable = Table("GradeMapping"); s.m_LocalizationTable = Table("Localization");
-        s.m_RegionMap = Table("RegionMap"); s.m_BulletScreenTable = Table("BulletScreen"); s.m_SensitiveWords = Table("SensitiveWords");
-        s.m_GuideTable = Table("Guide"); s.m_BoxTable = Table("Box"); s.m_DropItemTable = Table("DropItem"); s.m_MedalTable = Table("Medal");
-        s.m_LotteryTable = Table("Lottery"); s.m_StoreTable = Table("Store"); s.m_AISkinTable = Table("AISkin"); s.m_ShareTipsTable = Table("ShareTips");
+        Scenes.SetSettings(s);
         go.SetActive(true);
         s.ReLoadLocalResources();
         PlayerController.OnPlayerDead = null;
         PlayerController.OnPlayerRespawn = null;
     }
-
-    static DynamicTextAsset Table(string name) { return new DynamicTextAsset { name = name }; }
 
     /// <summary>Logs in as a guest, starts a game over HTTP and logs in to the area server, as EnterMainGame does.</summary>
     HttpResponseStartGame Enter(GamePlayMode mode, uint followID = 0, JoinType join = JoinType.NONE)
