@@ -36,7 +36,6 @@ namespace HutongGames.PlayMaker
         protected FsmStateAction() { Reset(); }
         public Fsm Fsm { get; internal set; }
         public FsmState State { get; internal set; }
-        public GameObject Owner { get { return Fsm.Owner.gameObject; } }
         public virtual void Reset() { }
         public virtual void OnEnter() { }
         public virtual void OnUpdate() { }
