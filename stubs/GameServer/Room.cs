@@ -189,16 +189,12 @@ namespace GameServer
             }
             else if (msg is CmdSendWords)
             {
-                // Words go to the player the sender plays or watches, and to that player's witnesses.
                 RpcWitnessWords words = new RpcWitnessWords();
                 words.type = (uint)WitnessWordsType.Witness;
                 words.id = m.RoleID;
                 words.name = m.Name.name;
                 words.wordID = ((CmdSendWords)msg).wordID;
-                uint target = m.Witness ? m.Follow : m.RoleID;
-                foreach (Member o in Members.Values)
-                    if (o.RoleID == target || (o.Witness && o.Follow == target))
-                        Send(o, words);
+                SendToAudience(m, words);
             }
             else
                 HandleExtras(m, msg); // RoomExtras.cs
@@ -492,6 +488,15 @@ namespace GameServer
         {
             float score;
             return m_LastScore.TryGetValue(m.RoleID, out score) ? score : m.LastScore;
+        }
+
+        // Words go to the player the sender plays or watches, and to that player's witnesses.
+        void SendToAudience(Member m, object msg)
+        {
+            uint target = m.Witness ? m.Follow : m.RoleID;
+            foreach (Member o in Members.Values)
+                if (o.RoleID == target || (o.Witness && o.Follow == target))
+                    Send(o, msg);
         }
 
         void Send(Member m, object msg)

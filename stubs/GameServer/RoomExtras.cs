@@ -57,10 +57,7 @@ namespace GameServer
                 words.id = m.RoleID;
                 words.name = m.Name.name;
                 words.words = ((CmdSendCustomWords)msg).words;
-                uint target = m.Witness ? m.Follow : m.RoleID;
-                foreach (Member o in Members.Values)
-                    if (o.RoleID == target || (o.Witness && o.Follow == target))
-                        Send(o, words);
+                SendToAudience(m, words);
             }
         }
 
